@@ -16,15 +16,12 @@ namespace LCKP
 {
     public sealed partial class ScrapDisplayPlugin : BaseUnityPlugin
     {
-        static readonly Dictionary<string, string> HudNames = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-        static readonly Dictionary<string, string> MoonDescriptions = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-        static readonly Dictionary<string, string> MoonInfoDescriptions = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         /// <summary>
         /// This matches a leading moon number and its separator, with hyphen or en dash. For
         /// example, "41-Experimentation" matches "41-", and "8-1 Name" matches "8-1 ".
         /// </summary>
         static readonly Regex MoonNumber = new Regex(@"^\s*[-–]?\d+(?:[-–]\d+)*(?:\s*[-–]\s*|\s+)");
-        static readonly Dictionary<string, string> StoreNames = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
+        internal static readonly Dictionary<string, string> StoreNames = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
         {
             { "Walkie-talkie", "무전기" },
             { "Flashlight", "손전등" },
@@ -77,8 +74,6 @@ namespace LCKP
             { "Pajama suit", "잠옷" },
             { "Purple suit", "보라색 작업복" }
         };
-        static readonly HashSet<string> MissingNames = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
-        static readonly Dictionary<string, string> Names = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         /// <summary>
         /// The verb needs trailing whitespace, so a bare "buy" is captured as the name. The lazy
         /// name hands any final number to amount: "buy shovel 3" gives name "shovel" and amount
@@ -89,8 +84,8 @@ namespace LCKP
         /// This matches every character that is not a letter or digit. Removing the matches from
         /// "Radar-booster" leaves "Radarbooster".
         /// </summary>
-        static readonly Regex ProductKey = new Regex(@"[^\p{L}\p{N}]");
-        static readonly Dictionary<string, string> StoreHeadings = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
+        internal static readonly Regex ProductKey = new Regex(@"[^\p{L}\p{N}]");
+        internal static readonly Dictionary<string, string> StoreHeadings = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
         {
             { "COMPANY STORE", "회사 상점" },
             { "[ITEMS]", "[장비]" },
@@ -121,7 +116,7 @@ namespace LCKP
         /// For example, "* &lt;b&gt;Shovel $30" gives prefix "* &lt;b&gt;" and name "Shovel". Names
         /// cannot contain '&lt;'.
         /// </summary>
-        static readonly Regex StoreLine = new Regex(@"(?m)^(?<prefix>[ \t]*(?:\* )?(?:<[^>\r\n]+>[ \t]*)*)(?<name>[^<\r\n]+?)(?=[ \t]*(?:<[^>\r\n]+>[ \t]*)*(?:\(?-?\d+%|\$\d|\r?$))");
+        internal static readonly Regex StoreLine = new Regex(@"(?m)^(?<prefix>[ \t]*(?:\* )?(?:<[^>\r\n]+>[ \t]*)*)(?<name>[^<\r\n]+?)(?=[ \t]*(?:<[^>\r\n]+>[ \t]*)*(?:\(?-?\d+%|\$\d|\r?$))");
         /// <summary>
         /// For example, "* Shovel  //  Price: $30 (20% OFF!)" gives name "Shovel", price "$30" and
         /// discount " (20% OFF!)".
@@ -137,13 +132,7 @@ namespace LCKP
         /// the fields declared above it as filled, while fields declared below it are still null
         /// when it runs.
         /// </summary>
-        static readonly Dictionary<string, string> StoreProductKeys = CreateStoreProductKeys();
-        /// <summary>
-        /// The copy into a case-insensitive dictionary throws if the table holds two keys that
-        /// differ only in case, and that failure surfaces as a type initializer exception for the
-        /// whole plugin class.
-        /// </summary>
-        static readonly Dictionary<string, string> CustomSuitNames = new Dictionary<string, string>(ReadTerminalTable("SuitNames.tsv"), StringComparer.OrdinalIgnoreCase);
+        internal static readonly Dictionary<string, string> StoreProductKeys = CreateStoreProductKeys();
         /// <summary>
         /// This table uses the default ordinal, case-sensitive comparer, unlike most tables here.
         /// The key holding "회사 건물" matches only after that name has already been substituted.
@@ -192,7 +181,7 @@ namespace LCKP
         /// Lookups are exact and case-sensitive. Several keys are format patterns, and the Korean
         /// values reuse the same slot indices, leaving out {1} where it is a suffix on SALE or DAY.
         /// </summary>
-        static readonly Dictionary<string, string> StatusText = new Dictionary<string, string>(StringComparer.Ordinal)
+        internal static readonly Dictionary<string, string> StatusText = new Dictionary<string, string>(StringComparer.Ordinal)
         {
             { "AVERAGE SCRAP:", "일평균 스크랩:" },
             { "COMPANY RATE:", "회사 매입률:" },
@@ -247,7 +236,7 @@ namespace LCKP
         /// <summary>
         /// Both "DustClouds" and "Dust Clouds" are keyed so either spelling resolves.
         /// </summary>
-        static readonly Dictionary<string, string> WeatherNames = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
+        internal static readonly Dictionary<string, string> WeatherNames = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
         {
             { "None", "맑음" },
             { "Clear", "맑음" },
@@ -263,7 +252,7 @@ namespace LCKP
         /// The heading accepts the Korean labels as well, so text already translated once still
         /// yields the moon name. At most one line break may sit between the colon and the name.
         /// </summary>
-        static readonly Regex MonitorMoonHeading = new Regex(@"\A(?<heading>[ \t]*(?:Orbiting|Landed on|궤도 비행 중|착륙 중):[ \t]*(?:\r?\n[ \t]*)?)(?<name>[^\r\n]+)", RegexOptions.CultureInvariant | RegexOptions.IgnoreCase);
+        internal static readonly Regex MonitorMoonHeading = new Regex(@"\A(?<heading>[ \t]*(?:Orbiting|Landed on|궤도 비행 중|착륙 중):[ \t]*(?:\r?\n[ \t]*)?)(?<name>[^\r\n]+)", RegexOptions.CultureInvariant | RegexOptions.IgnoreCase);
         static readonly Dictionary<string, string> LandingRiskNames = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
         {
             { "Safe", "안전" },
@@ -275,7 +264,7 @@ namespace LCKP
         /// "Notes" is keyed with and without the colon because the two forms are looked up
         /// separately.
         /// </summary>
-        static readonly Dictionary<string, string> ReportLabels = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
+        internal static readonly Dictionary<string, string> ReportLabels = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
         {
             { "Performance Report", "성과 보고서" },
             { "Notes", "특이 사항" },
@@ -287,7 +276,7 @@ namespace LCKP
             { "Scrap Lost", "잃어버린 스크랩" },
             { "All Dead", "전원 사망" }
         };
-        static readonly Dictionary<string, string> TerminalCommands = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
+        internal static readonly Dictionary<string, string> TerminalCommands = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
         {
             { "help", "도움말" },
             { "moons", "위성" },
@@ -335,14 +324,14 @@ namespace LCKP
         /// Every word MoonWeather can capture has a key here, including both spellings that "dust
         /// ?clouds" allows.
         /// </summary>
-        static readonly Dictionary<string, string> WeatherLabels = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
+        internal static readonly Dictionary<string, string> WeatherLabels = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
         {
             { "mild weather", "맑음" }, { "none", "맑음" }, { "clear", "맑음" },
             { "rainy", "비" }, { "stormy", "폭풍" }, { "foggy", "안개" },
             { "flooded", "홍수" }, { "eclipsed", "일식" }, { "dust clouds", "먼지 구름" },
             { "dustclouds", "먼지 구름" }, { "locked", "잠김" }
         };
-        static readonly Dictionary<string, string> TerminalUtilsOptions = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
+        internal static readonly Dictionary<string, string> TerminalUtilsOptions = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
         {
             { "name", "이름" }, { "namenumbered", "번호와 이름" }, { "price", "가격" },
             { "weather", "날씨" }, { "difficulty", "난이도" }, { "constellation", "별자리" },
@@ -358,13 +347,13 @@ namespace LCKP
                 Text = text;
             }
         }
-        static readonly Dictionary<string, TerminalLoreEntry> LoreByAsset = new Dictionary<string, TerminalLoreEntry>(StringComparer.OrdinalIgnoreCase);
-        static readonly Dictionary<string, TerminalLoreEntry> LoreByEnglishTitle = new Dictionary<string, TerminalLoreEntry>(StringComparer.OrdinalIgnoreCase);
+        internal static readonly Dictionary<string, TerminalLoreEntry> LoreByAsset = new Dictionary<string, TerminalLoreEntry>(StringComparer.OrdinalIgnoreCase);
+        internal static readonly Dictionary<string, TerminalLoreEntry> LoreByEnglishTitle = new Dictionary<string, TerminalLoreEntry>(StringComparer.OrdinalIgnoreCase);
         /// <summary>
         /// Entries are keyed by node reference and do not keep a node alive. Each entry disappears
         /// once its node is collected, and Add throws if the node is already present.
         /// </summary>
-        static readonly ConditionalWeakTable<TerminalNode, TerminalLoreEntry> RegisteredLore = new ConditionalWeakTable<TerminalNode, TerminalLoreEntry>();
+        internal static readonly ConditionalWeakTable<TerminalNode, TerminalLoreEntry> RegisteredLore = new ConditionalWeakTable<TerminalNode, TerminalLoreEntry>();
         /// <summary>
         /// The lead takes an optional "* " bullet or "scanID #n:" marker. The tail accepts "(NEW)"
         /// or its Korean form and anything after ';'. For example, "* Sigurd's log 3 (NEW)" gives
@@ -375,7 +364,7 @@ namespace LCKP
         /// This dictionary uses the default case-sensitive comparer, unlike the lore tables above
         /// it.
         /// </summary>
-        static readonly Dictionary<string, string> WesleyStoryLogTitles = new Dictionary<string, string>();
+        internal static readonly Dictionary<string, string> WesleyStoryLogTitles = new Dictionary<string, string>();
         static readonly Dictionary<string, string> VanillaMenuLabels = new Dictionary<string, string>(ReadTerminalTable("VanillaMenuText.tsv"), StringComparer.OrdinalIgnoreCase);
         /// <summary>
         /// A ']' first in a character class is literal, so the label stops at ']'. For example, "[
@@ -401,8 +390,8 @@ namespace LCKP
         {
             "FullscreenMode", "FramerateCap", "TerrainDetail", "MotionBlur", "PixelRes"
         };
-        static readonly Dictionary<string, string> VanillaGameplayLabels = new Dictionary<string, string>(ReadTerminalTable("VanillaGameplayText.tsv"), StringComparer.OrdinalIgnoreCase);
-        static readonly Dictionary<string, string> DeathReasons = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
+        internal static readonly Dictionary<string, string> VanillaGameplayLabels = new Dictionary<string, string>(ReadTerminalTable("VanillaGameplayText.tsv"), StringComparer.OrdinalIgnoreCase);
+        internal static readonly Dictionary<string, string> DeathReasons = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
         {
             { "Unknown", "불명" }, { "Bludgeoning", "둔기 타격" }, { "Gravity", "추락" },
             { "Blast", "폭발" }, { "Strangulation", "목 졸림" }, { "Suffocation", "질식" },
@@ -444,7 +433,7 @@ namespace LCKP
             internal int Height;
             internal Texture2D Loaded;
         }
-        static readonly VanillaTextureEntry[] VanillaTextures = ReadVanillaTextures();
+        static readonly List<VanillaTextureEntry> VanillaTextures = ReadVanillaTextures();
         /// <summary>
         /// An entry is null when TMP_Text has no field by that name.
         /// </summary>

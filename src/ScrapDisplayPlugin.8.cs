@@ -11,10 +11,6 @@ using UnityEngine;
 
 namespace LCKP
 {
-    [BepInPlugin("examplemaker.lckp", "LCKP", "1.0.15")]
-    [BepInDependency("TerminalFormatter", BepInDependency.DependencyFlags.SoftDependency)]
-    [BepInDependency("baconterminal", BepInDependency.DependencyFlags.SoftDependency)]
-    [BepInIncompatibility("otherdev.korean.scrapdisplay")]
     public sealed partial class ScrapDisplayPlugin : BaseUnityPlugin
     {
         private System.Collections.IEnumerator ReportRegisteredScrap(StartOfRound round)

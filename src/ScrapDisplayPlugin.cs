@@ -23,7 +23,7 @@ namespace LCKP
     public sealed partial class ScrapDisplayPlugin : BaseUnityPlugin
     {
         const float GeneralTextScale = 0.8f;
-        internal static readonly Dictionary<string, string> HudNames = new Dictionary<string, string>
+        internal static readonly Dictionary<string, string> HudNames = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
         {
             {"Group Credits", "그룹 크레딧"}, {"Scrap Left", "남은 회수품"}, {"Time of Day", "시간"},
             {"Status", "상태"}, {"Weight", "무게"}, {"Sold", "판매완료"}, {"Returned", "반송됨"},
@@ -81,26 +81,7 @@ namespace LCKP
             {"5-Embrion", "지리적 문제입니다. 비상 항공기는 이 장소에 상륙하지 말 것을 강력히 권고합니다. 조난 신호가 감지된 경우, 연락관이 광산 깊숙한 곳에서 극심한 소음을 보고했습니다."},
             {"90-Liquidation", "조각들이 다시 모이기도 전에 곤두박질쳤습니다. 이것이 걸작이라는 소문이 있습니다. 우리의 가치, 그리고 같은 이름이 붙은 행성을 믿으십시오. 주의하세요: 최고의 재료는 무한이 아닙니다. 줄어드는 것을 보면 구명보트를 찾으십시오. 생존자 중 한 명이 그 곳에서 비명을 들었다고 주장합니다."}
         };
-        internal static readonly Regex MoonNumber = new Regex("^[0-9]+-", RegexOptions.CultureInvariant);
         internal static ScrapDisplayPlugin instance;
-        internal static readonly Dictionary<string, string> StoreNames = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
-        {
-            {"5.0 litre", "5.0L 폐기물 통"}, {"8.0 litre", "8.0L 폐기물 통"}, {"13.5 litre", "13.5L 폐기물 통"}, {"30.5 litre", "30.5L 폐기물 통"},
-            {"Belt bag", "벨트 가방"}, {"Large belt bag", "대형 벨트 가방"}, {"Body belt bag", "허리 벨트 가방"}, {"Mapper tool", "지도 제작 도구"}, {"Radar-booster", "레이더 부스터"}, {"Hearthammer", "불망치"},
-            {"Extension ladder", "연장 사다리"}, {"TZP-Inhalant", "TZP 흡입제"}, {"Zap gun", "지지직 총"},
-            {"Ammo belt", "탄약 벨트"}, {"4-ch Transceiver", "4채널 송수신기"}, {"Colour spray", "색 스프레이"},
-            {"Pro-flashlight", "손전등"}, {"Jetpack", "제트팩"}, {"Shovel", "삽"}, {"Flashlight", "손전등"},
-            {"Stop sign", "정지 표지판"}, {"Walkie-talkie", "무전기"}, {"Boombox", "붐박스"},
-            {"Key", "열쇠"}, {"Lockpicker", "자물쇠 따개"}, {"Photocopier", "복사기"}, {"Cruiser", "순찰차"},
-            {"Airhorn", "에어혼"}, {"Clown horn", "광대 경적"}, {"Gift box", "선물 상자"}, {"Whoopie cushion", "방귀 방석"},
-            {"Tattler camera", "폭로 카메라"}, {"Bee hat", "벌 모자"}, {"Spray paint", "스프레이 페인트"}, {"Weed killer", "제초제"},
-            {"Pickled pepper", "절인 고추"}, {"Jack-o'-lantern", "호박 등"}, {"Baseball cap", "야구 모자"}, {"Blue backpack", "파란 배낭"},
-            {"Polaroid", "폴라로이드"}, {"Bee suit", "벌 의상"}, {"Bunny suit", "토끼 의상"}, {"SP Plushie Pajama Man", "잠옷 인형"},
-            {"Toy cube", "장난감 큐브"}, {"You", "너"}, {"Jester", "광대"}, {"Goldfish", "금붕어 화분"}, {"Plushie", "봉제 인형"},
-            {"Revive compass", "소생 나침반"}, {"Teleporter", "텔레포터"}, {"Inverse teleporter", "역 텔레포터"},
-            {"Dogbot remote", "도그봇 리모컨"}, {"Sender", "송신기"},
-            {"Night vision", "야간 시야"}, {"Magic 8-Ball", "매직 8볼"}
-        };
         /// <summary>
         /// This records item names already logged as untranslated.
         /// </summary>
@@ -114,105 +95,11 @@ namespace LCKP
             {"Big axe", "큰 도끼"}, {"Boxing glove", "권투 장갑"}, {"Bucket", "양동이"}, {"Metal fence", "금속 울타리"}, {"Cooking pot", "냄비"}, {"Cog", "톱니바퀴"}, {"Tablefoot", "탁자 다리"}, {"Bacon strip", "베이컨 조각"}, {"Whoopee Cushion", "방귀 방석"},
             {"Body tackle belt bag", "허리 전술 벨트 가방"}
         };
-        /// <summary>
-        /// Example: "BUY x3 Shovel", "ORDER 2 Shovel" and "I WANT Shovel" all capture "Shovel". The
-        /// match is case-sensitive.
-        /// </summary>
-        internal static readonly System.Text.RegularExpressions.Regex ProductCommand = new System.Text.RegularExpressions.Regex("^(?:(?:BUY|ORDER)\\s+(?:x?\\d+\\s+)?|I WANT\\s+)(?<product>.+)$", System.Text.RegularExpressions.RegexOptions.CultureInvariant);
-        /// <summary>
-        /// This is case-sensitive, so it removes uppercase letters as well as punctuation and
-        /// spaces. For example, "5.0 litre" becomes "50litre". Keys built in CreateStoreProductKeys
-        /// and lookups in TranslateProductLabel both go through this regex, so they stay
-        /// comparable.
-        /// </summary>
-        internal static readonly System.Text.RegularExpressions.Regex ProductKey = new System.Text.RegularExpressions.Regex("[^a-z0-9]", System.Text.RegularExpressions.RegexOptions.CultureInvariant);
-        internal static readonly Dictionary<string, string> StoreHeadings = new Dictionary<string, string>
-        {
-            {"TOOLS", "도구"}, {"FURNITURE", "가구"}, {"SECURITY", "보안"}, {"MISC", "기타"}, {"EXTREMELY BUYABLE", "특별 판매"}
-        };
-        internal static readonly Dictionary<string, string> ScanLabels = new Dictionary<string, string>
-        {
-            {"SCRAP", "회수품"}, {"Quota", "할당량"}, {"Time", "시간"}, {"Value", "가치"}, {"Total", "합계"}, {"Dead", "사망"},
-            {"Status", "상태"}, {"Alive", "생존"}
-        };
-        /// <summary>
-        /// The optional "x 3 " quantity or "[tag]" after the bullet stays in the prefix, so only
-        /// the name is swapped. The name ends before two or more blanks followed by "$", or at the
-        /// end of the line.
-        /// </summary>
-        internal static readonly System.Text.RegularExpressions.Regex StoreLine = new System.Text.RegularExpressions.Regex("^(?<prefix>[ \\t]*\\*[ \\t]*(?:x\\s*\\d+[ \\t]+|\\[[^\\]]*\\])?)(?<name>[^\\r\\n]*?)(?=[ \\t]{2,}\\$|[ \\t]*$)", System.Text.RegularExpressions.RegexOptions.CultureInvariant | System.Text.RegularExpressions.RegexOptions.Compiled);
-        /// <summary>
-        /// The name group is greedy, so with two spaces before "$" it keeps one trailing blank. For
-        /// example, "* Shovel  $30" gives name "Shovel " and price "30". A failed exact lookup then
-        /// falls back to TranslateProductLabel, which trims.
-        /// </summary>
-        internal static readonly System.Text.RegularExpressions.Regex VanillaStoreRow = new System.Text.RegularExpressions.Regex("^(?<prefix>[ \\t]*\\*[ \\t]+(?:\\[[^\\]]+\\]|x\\d+)?[ \\t]*)(?<name>[^\\r\\n$]+)[ \\t]+\\$(?<price>\\d+)(?<discount>[ \\t]+\\(Discount,[^\\r\\n]*)?[ \\t]*$", System.Text.RegularExpressions.RegexOptions.CultureInvariant | System.Text.RegularExpressions.RegexOptions.Multiline | System.Text.RegularExpressions.RegexOptions.Compiled);
-        internal static readonly System.Text.RegularExpressions.Regex VanillaStoreDiscount = new System.Text.RegularExpressions.Regex("\\((\\d+)% OFF!\\)");
-        /// <summary>
-        /// Static field initializers run in textual order. This one calls CreateStoreProductKeys,
-        /// which reads StoreNames and ProductKey, so it must stay below both. Otherwise it would
-        /// see null.
-        /// </summary>
-        internal static readonly Dictionary<string, string> StoreProductKeys = CreateStoreProductKeys();
         internal static readonly Dictionary<string, string> CustomSuitNames = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
         {
             {"Mask", "가면"}, {"Capbackwards", "거꾸로 쓴 모자"}, {"Detectivebig", "탐정 모자"}, {"Dogpaw", "개 발바닥 모자"}, {"Hamhat", "양동이 모자"}, {"Hardhat", "안전모"}, {"HarmonySHaircut", "하모니의 머리"}, {"Headshot", "머리 띠"}, {"Headsweatband", "두건"}, {"LightBerm", "빛나는 혹"}, {"Springhead", "용수철 머리"}, {"Tattler", "폭로자"}, {"Thatballonboiinsuit", "무언가"}, {"Witch", "마녀 모자"},
             {"Jellylegs", "젤리 다리"}, {"bun", "토끼 귀"}, {"Emokid", "이모 중학생"}, {"Lizardman", "도마뱀 인간 수트"}, {"M9A8S", "두건 마스크"}, {"Mothershipmask", "마더쉽 가면"}, {"Mutant", "변이 몸"}, {"Oni", "오니"}, {"PGOMask", "화난 가면"}, {"Porterbody", "집꾼 몸체"}, {"Headband", "머리띠"}, {"BunnySuitMine", "거대한 토끼 몸체"}, {"BikerSuit", "신사의 풀 세트"},
             {"Scuba", "스쿠버 복장"}, {"SkinnedMan", "살아있는 신상"}, {"Suitandtie", "정장"}, {"SupercircuitProd", "슈퍼서킷 생산자 세트"}, {"SuperheroSuit", "비자아카데미 정장"}, {"ToastSuit", "구운 빵 세트"}, {"Timmy", "티미 양복"}, {"Seamstress", "재봉사의 대작"}, {"A115", "A-115"}, {"Hawaiian", "하와이안 셔츠"}, {"Thriftydash", "절약의 사나이 정장"}
-        };
-        internal static readonly Dictionary<string, string> TerminalResponses = new Dictionary<string, string>
-        {
-            {"You have no credits to purchase anything with.", "구매에 사용할 크레딧이 없습니다."},
-            {"Proceeding to order:", "주문 요청:"},
-            {"Proceeding to order!", "주문 요청!"},
-            {"Welcome to the Company store.", "회사 상점에 오신 것을 환영합니다."},
-            {"Use words BUY and INFO on any item.", "구매는 BUY, 상품 정보는 INFO와 함께 상품명을 입력하세요. 한글 상품명도 사용할 수 있습니다."},
-            {"Order items in bulk by typing a number.", "여러 개를 주문하려면 수량을 입력하세요."},
-            {"Order tools in bulk by typing a number.", "여러 개를 주문하려면 수량을 입력하세요."},
-            {"Ordered", "주문 완료:"},
-            {"[No items in stock!]", "[재고 없음!]"},
-            {"[No items available]", "[구매 가능한 상품 없음]"},
-            {"Amount:", "수량:"},
-            {"Total cost of items:", "총 주문 금액:"},
-            {"Total cost of item:", "총 주문 금액:"},
-            {"Your new balance is", "남은 크레딧:"},
-            {"The Company is buying at", "현재 회사 매입률:"},
-            {"The cost to route to", "항로 설정 비용:"},
-            {"It is currently", "현지 날씨:"},
-            {"on this moon", ""},
-            {"You have", ""},
-            {"purchased items on route.", "개의 배송 중인 상품."},
-            {"x", ""}
-        };
-        internal static readonly Dictionary<string, string> StatusText = new Dictionary<string, string>
-        {
-            {"Alive", "생존"},
-            {"Dead (Know Too Much)", "사망: 강제된 세뇌를 거부하고 회사 장비에 너무 많은 피해를 입힘"},
-            {"Dead (Died)", "사망"},
-            {"Dead (Killed in Action)", "사망"},
-            {"COMPANY OWNED (DEATH PENDING VERIFICATION)", "회사 소유: 사망 가능성 검토 중"},
-            {"OWNED BY THE COMPANY", "회사 소유: 회수 직원 손짓으로 사망함"},
-            {"OWNED BY THE COMPANY (BODY: NOT FOUND)", "회사 소유: 사망 확인됨, 신체는 회수되지 않음"},
-            {"OWNED BY THE COMPANY (BODY: NO LONGER FOUND)", "회사 소유: 확인된 사망자이나 신체는 더 이상 분명하지 않음"}
-        };
-        internal static readonly Dictionary<string, string> WeatherNames = new Dictionary<string, string>
-        {
-            {"None", "맑음"}, {"Rainy", "비"}, {"Stormy", "폭풍"}, {"Flooded", "침수"}, {"Eclipsed", "일식"}, {"Foggy", "안개"}, {"Dust Clouds", "먼지 구름"}, {"Goblin Mask", "고블린 가면"}, {"Rolling Blackout", "연쇄 정전"}
-        };
-        /// <summary>
-        /// The two negative lookaheads skip headings whose parenthesis already holds ResearcherxB
-        /// or Korean text. This keeps an already bilingual heading from being wrapped again.
-        /// </summary>
-        internal static readonly Regex MonitorMoonHeading = new Regex("^(?<heading>\\s*(?:\\*\\s*)?)(?<name>[0-9]+\\s*-\\s*[A-Za-z0-9_ -]+)\\s+\\((?!ResearcherxB\\b)(?!(?:부유|폐쇄된)\\b)", RegexOptions.CultureInvariant | RegexOptions.Multiline);
-        internal static readonly Dictionary<string, string> LandingRiskNames = new Dictionary<string, string> { { "Low", "낮음"}, { "Med", "중간"}, { "Medium", "중간"}, { "High", "높음"}, { "Moon is currently being built...", "모의: 행성 건설 중..." }, { "(Scheduled) ","(예약됨) " }, { "(Auto) "," (자동) " }, { "(Locked) "," (잠김) " }, { "(locked) "," (잠김) " } };
-        internal static readonly Dictionary<string, string> ReportLabels = new Dictionary<string, string>
-        {
-            {"Moon:", "발견된 행성:"}, {"Scrap:", "회수품 이동:"}, {"Bounty:", "가치:"},
-            {"Company cut:", "회사 몫:"}, {"Fire exits:", "비상구:"}, {"Employees:", "추정 직원:"}, {"Convicts:", "추정 중범죄자:"},
-            {"Adamance", "아담스"}, {"Artifice", "아티피스"}, {"Assurance", "어슈어런스"},
-            {"Dine", "다인"}, {"Embrion", "엠브리온"}, {"Experimentation", "실험실"}, {"Gordion", "고르디온"},
-            {"Liquidation", "청산소"}, {"March", "마치 상층"}, {"Offense", "오펜스"}, {"Rend", "렌드"},
-            {"Titan", "타이탄"}, {"Vengeance", "벤전스"}, {"ResearcherxB", "연구기지 xB"}
         };
         internal static ConfigEntry<bool> translateMoonNames;
         internal static ConfigEntry<bool> translateTerminalCommands;
@@ -251,54 +138,9 @@ namespace LCKP
             {"You have requested to order [orderName]. Amount: [amount] Total cost of items: [totalCost].Your new balance is [newTotal]Our contractors enjoy fast and free shipping on any order.\n", "수령으로부터 [orderName] 주문을 요청하셨습니다. 수량: [amount] 상품 총액: [totalCost]. 남은 크레딧: [newTotal]계약자는 모든 주문에 대해 빠르고 무료 배송을 받을 수 있습니다.\n"}
         };
         internal static Regex moonDisplayPattern = new Regex("(?i)(?:this is|at) ([A-Za-z0-9_ -]+)(?:\\.|,)|([A-Za-z0-9_ -]+) orbited|At ([A-Za-z0-9_ -]+),");
-        internal static readonly Dictionary<string, string> TerminalCommands = new Dictionary<string, string>
-        {
-            {"Store", "상점"}, {"OTHER", "기타"}, {"BUY", "구매"}, {"INFO", "정보"}, {"Moons", "달"}, {"Lore", "기록"}, {"Logs", "로그"}, {"Credits", "크레딧"}, {"Pause", "일시정지"},
-            {"MODS", "모드"}, {"HELP", "도움말"}, {"CLEAR", "지우기"}, {"ACCEPT", "수락"}, {"DECLINE", "거절"}, {"DEBUG", "디버그"}, {"OFF", "끄기"}, {"RESET", "초기화"}, {"ALL", "모두"},
-            {"PAUSE", "일시정지"}, {"MAIN", "메인"}, {"UNPAUSE", "다시 시작"}, {"CONFIRM", "확인"}, {"DENY", "거절"}, {"SELL", "판매"}, {"DONATE", "기부"}, {"STATUS", "상태"}, {"REROUTE", "경로 변경"},
-            {"TRANSMIT", "전송"}, {"VIEW MONITOR", "화면 보기"}, {"WEATHER", "날씨"}, {"MORE SHIP INFO", "우주선 정보"}, {"BESTIARY", "도감"}, {"PERLA", "펄라"}
-        };
-        /// <summary>
-        /// This matches whole lines of the form "#Label".
-        /// </summary>
-        internal static readonly Regex CommandLabels = new Regex("^#(?<label>[A-Za-z][A-Za-z ]*)$", RegexOptions.Multiline | RegexOptions.CultureInvariant);
-        /// <summary>
-        /// This matches lines of the form "&gt;prefix-NAME suffix", splitting out the command name
-        /// after the first dash.
-        /// </summary>
-        internal static readonly Regex CommandInQuotes = new Regex("^>(?<prefix>[^-\\n]*)-(?<name>[A-Za-z][A-Za-z ]*)(?<suffix>.*)$", RegexOptions.Multiline | RegexOptions.CultureInvariant);
-        internal static readonly System.Text.RegularExpressions.Regex MoonPage;
-        internal static readonly Regex MoonWeather;
-        internal static readonly Dictionary<string, string> WeatherLabels;
-        internal static readonly Dictionary<string, string> TerminalUtilsOptions;
-        internal static readonly Dictionary<string, TerminalLoreEntry> LoreByAsset;
-        internal static readonly Dictionary<string, TerminalLoreEntry> LoreByEnglishTitle;
-        internal static readonly ConditionalWeakTable<TerminalNode, TerminalLoreEntry> RegisteredLore;
-        internal static readonly Regex LoreListLine;
         internal static readonly Dictionary<string, string> QuarorenStoryLogTitles;
-        internal static readonly Dictionary<string, string> VanillaMenuLabels;
-        internal static readonly Regex MenuDecoratedLabel;
-        internal static readonly Regex MenuVersionMismatch;
-        internal static readonly Regex MenuPlayerCount;
-        internal static readonly Regex MenuCollectedScore;
-        internal static readonly Regex MenuDeleteFile;
-        internal static readonly HashSet<string> VanillaSettingsDropdowns;
-        internal static readonly Dictionary<string, string> VanillaGameplayLabels;
-        internal static readonly Dictionary<string, string> DeathReasons;
-        internal static readonly Dictionary<string, string> GameplayRankNames;
-        internal static readonly Regex NewJournalNotice;
-        internal static readonly Regex GameplayReportLine;
-        internal static readonly Regex FeverStatus;
-        internal static readonly Regex FilterStatus;
         internal static readonly Regex QuarorenFilterBlockage;
         internal static readonly Regex QuarorenItemUses;
-        internal static readonly Regex DisplayedSeed;
-        internal static readonly List<VanillaTextureEntry> VanillaTextures;
-        internal static readonly FieldInfo[] RenderFontSizeFields;
-        internal static readonly HashSet<TMP_Text> ReducedFontRenders;
-        internal static readonly Regex FormatterStoreCell;
-        internal static readonly Regex FormatterTags;
-        internal static readonly Regex FormatterDivider;
         internal static bool baconTerminalInstalled;
         internal static Func<bool> baconModernPages;
         internal static Dictionary<string, string> baconTerminalText;
@@ -306,8 +148,6 @@ namespace LCKP
         internal static Dictionary<string, string> baconStarMapText;
         internal static Regex baconStarMapPhrases;
         internal static Func<TMP_InputField, string> baconStarMapComposition;
-        internal static readonly Regex BaconTextRuns;
-        internal static readonly Dictionary<string, string> BaconSettingValues;
 
         /// <summary>
         /// Null or empty text is returned unchanged.
@@ -317,8 +157,8 @@ namespace LCKP
             if (string.IsNullOrEmpty(value))
                 return value;
             // Every alternative in hudPattern must exist as an exact key in HudNames. The indexer
-            // throws KeyNotFoundException on a match that has no entry. The pattern is
-            // case-sensitive, so match.Value always has the key's spelling.
+            // throws KeyNotFoundException on a match that has no entry. The pattern ignores case,
+            // and so does HudNames, so a match in any case finds its key.
             return hudPattern.Replace(value, match => HudNames[match.Value]);
         }
 
