@@ -1,0 +1,62 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using BepInEx;
+using BepInEx.Bootstrap;
+using LCKP;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// The plugin loads once per process, as in the game, here with the MaruBuri font config in place.
+/// </summary>
+static class Loaded
+{
+    internal static readonly string Log;
+    internal static readonly ScrapDisplayPlugin Plugin;
+
+    static Loaded()
+    {
+        Paths.ConfigPath = Directory.CreateTempSubdirectory("lckp-config").FullName;
+        File.WriteAllText(Path.Combine(Paths.ConfigPath, "lekakid.lcfontpatcher.cfg"), "[Fonts]\nFontAssetsPath = FontPatcher/MaruBuri\n");
+        ScrapDisplayPlugin plugin = null;
+        Log = Capture(() => plugin = Chainloader.LoadPlugin<ScrapDisplayPlugin>());
+        Plugin = plugin;
+    }
+
+    /// <summary>
+    /// What the action printed to the console, the loader's log included.
+    /// </summary>
+    internal static string Capture(Action action)
+    {
+        TextWriter console = Console.Out;
+        var output = new StringWriter();
+        Console.SetOut(output);
+        try { action(); }
+        finally { Console.SetOut(console); }
+        return output.ToString();
+    }
+
+    /// <summary>
+    /// Starts the example in a folder of its own, with the given settings file, and types the lines.
+    /// </summary>
+    internal static string RunExample(string settings, string input, params string[] arguments)
+    {
+        string folder = Directory.CreateTempSubdirectory("lckp-example").FullName;
+        if (settings != null)
+        {
+            Directory.CreateDirectory(Path.Combine(folder, "BepInEx", "config"));
+            File.WriteAllText(Path.Combine(folder, "BepInEx", "config", "dravatia.lckp.cfg"), settings);
+        }
+        var start = new ProcessStartInfo("dotnet") { WorkingDirectory = folder, RedirectStandardInput = true, RedirectStandardOutput = true };
+        start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "example.dll"));
+        foreach (string argument in arguments) start.ArgumentList.Add(argument);
+        using Process process = Process.Start(start);
+        process.StandardInput.Write(input);
+        process.StandardInput.Close();
+        string output = process.StandardOutput.ReadToEnd();
+        process.WaitForExit();
+        return output;
+    }
+}
