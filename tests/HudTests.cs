@@ -10,7 +10,7 @@ using Xunit;
 
 public class HudTests
 {
-    internal static readonly HUDManager Hud = Loaded.Plugin == null ? null : new GameObject("Systems").AddComponent<HUDManager>();
+    internal static readonly HUDManager Hud = new GameObject("Systems").AddComponent<HUDManager>();
 
     internal static GrabbableObject Scrap(string name, int value = 40)
     {

@@ -16,6 +16,12 @@ static class Loaded
     internal static readonly string Log;
     internal static readonly ScrapDisplayPlugin Plugin;
 
+    /// <summary>
+    /// Every test runs behind the load, whichever runs first.
+    /// </summary>
+    [System.Runtime.CompilerServices.ModuleInitializer]
+    internal static void Load() { System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(Loaded).TypeHandle); }
+
     static Loaded()
     {
         Paths.ConfigPath = Directory.CreateTempSubdirectory("lckp-config").FullName;

@@ -3,7 +3,7 @@ using Xunit;
 
 public class TerminalTests
 {
-    static readonly Terminal Terminal = Loaded.Plugin == null ? null : ShipTerminal.Create();
+    static readonly Terminal Terminal = ShipTerminal.Create();
 
     static string Type(string line) { return ShipTerminal.Submit(Terminal, line); }
 
