@@ -10,7 +10,7 @@ using Xunit;
 
 public class HudTests
 {
-    internal static readonly HUDManager Hud = new GameObject("Systems").AddComponent<HUDManager>();
+    static readonly HUDManager Hud = Loaded.Hud;
 
     internal static GrabbableObject Scrap(string name, int value = 40)
     {

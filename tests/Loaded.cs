@@ -4,6 +4,7 @@ using System.IO;
 using BepInEx;
 using BepInEx.Bootstrap;
 using LCKP;
+using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -15,6 +16,8 @@ static class Loaded
 {
     internal static readonly string Log;
     internal static readonly ScrapDisplayPlugin Plugin;
+    internal static readonly HUDManager Hud;
+    internal static readonly StartOfRound Round;
 
     /// <summary>
     /// Every test runs behind the load, whichever runs first.
@@ -29,6 +32,8 @@ static class Loaded
         ScrapDisplayPlugin plugin = null;
         Log = Capture(() => plugin = Chainloader.LoadPlugin<ScrapDisplayPlugin>());
         Plugin = plugin;
+        Hud = new GameObject("Systems").AddComponent<HUDManager>();
+        Round = new GameObject("StartOfRound").AddComponent<StartOfRound>();
     }
 
     /// <summary>
