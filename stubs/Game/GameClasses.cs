@@ -544,7 +544,7 @@ public class QuickMenuManager : MonoBehaviour
 
     public void Start() { }
 
-    public void KickUserFromServer(string playerName) { kickNotificationText.text = "Kicked " + playerName + "."; }
+    public void KickUserFromServer(string playerName) { kickNotificationText.text = playerName + " was kicked."; }
 }
 
 public class LobbySlot : MonoBehaviour
