@@ -15,10 +15,10 @@ public class LoadTests
     public void TheSettingsFileTurnsTheSettingsOff()
     {
         Assert.True(ScrapDisplayPlugin.translateMoonNames.Value);
-        string english = Loaded.RunExample("[Terminal]\nTranslateMoonNames = false\nTranslateCommandLabels = false\n", "위성\n도움말\n");
+        string english = Loaded.RunExample("위성\n도움말\n", new[] { ("dravatia.lckp.cfg", "[Terminal]\nTranslateMoonNames = false\nTranslateCommandLabels = false\n") });
         Assert.Contains("* Experimentation (비)", english);
         Assert.Contains(">MOONS", english);
-        string korean = Loaded.RunExample(null, "위성\n도움말\n");
+        string korean = Loaded.RunExample("위성\n도움말\n", new (string, string)[0]);
         Assert.Contains("* 실험실 (비)", korean);
         Assert.Contains(">위성", korean);
     }

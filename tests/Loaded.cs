@@ -18,6 +18,7 @@ static class Loaded
     internal static readonly ScrapDisplayPlugin Plugin;
     internal static readonly HUDManager Hud;
     internal static readonly StartOfRound Round;
+    internal static readonly Material SignAtLoad = Sign("ShipSignMat", 64, 32);
 
     /// <summary>
     /// Every test runs behind the load, whichever runs first.
@@ -37,6 +38,16 @@ static class Loaded
     }
 
     /// <summary>
+    /// A material as the game loads it, holding the texture that VanillaTextures.tsv names.
+    /// </summary>
+    internal static Material Sign(string material, int width, int height, string texture = "ShipSignTex")
+    {
+        var sign = new Material(material, "_MainTex");
+        sign.SetTexture("_MainTex", new Texture2D(width, height, TextureFormat.RGBA32, false) { name = texture });
+        return sign;
+    }
+
+    /// <summary>
     /// What the action printed to the console, the loader's log included.
     /// </summary>
     internal static string Capture(Action action)
@@ -52,14 +63,11 @@ static class Loaded
     /// <summary>
     /// Starts the example in a folder of its own, with the given settings file, and types the lines.
     /// </summary>
-    internal static string RunExample(string settings, string input, params string[] arguments)
+    internal static string RunExample(string input, (string File, string Text)[] settings, params string[] arguments)
     {
         string folder = Directory.CreateTempSubdirectory("lckp-example").FullName;
-        if (settings != null)
-        {
-            Directory.CreateDirectory(Path.Combine(folder, "BepInEx", "config"));
-            File.WriteAllText(Path.Combine(folder, "BepInEx", "config", "dravatia.lckp.cfg"), settings);
-        }
+        Directory.CreateDirectory(Path.Combine(folder, "BepInEx", "config"));
+        foreach ((string file, string text) in settings) File.WriteAllText(Path.Combine(folder, "BepInEx", "config", file), text);
         var start = new ProcessStartInfo("dotnet") { WorkingDirectory = folder, RedirectStandardInput = true, RedirectStandardOutput = true };
         start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "example.dll"));
         foreach (string argument in arguments) start.ArgumentList.Add(argument);

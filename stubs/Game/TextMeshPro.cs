@@ -28,7 +28,7 @@ namespace TMPro
 
         public void ForceMeshUpdate() { GenerateTextMesh(); }
 
-        protected virtual void GenerateTextMesh() { renderedFontSize = m_fontSize; }
+        protected virtual void GenerateTextMesh() { renderedFontSize = text.Length == 0 ? 0 : m_fontSize; }
 
         public float GetPreferredWidth() { float size = m_fontSize; return CalculatePreferredValues(ref size, 0); }
 
