@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
+using BepInEx;
 using BepInEx.Bootstrap;
 using LCKP;
 
@@ -15,7 +17,10 @@ public static class Program
         var mods = new List<string>();
         for (int index = 0; index + 1 < args.Length; index++)
             if (args[index] == "--with") mods.Add(args[++index]);
+        // Mods the plugin can work with load before it, companions after it.
+        foreach (string mod in mods) if (mod != "Companion") LoadMod(mod);
         Chainloader.LoadPlugin<ScrapDisplayPlugin>();
+        if (mods.Contains("Companion")) LoadMod("Companion");
         Terminal terminal = ShipTerminal.Create();
         terminal.BeginUsingTerminal();
         Console.WriteLine(terminal.screenText.text);
@@ -24,5 +29,15 @@ public static class Program
             Console.WriteLine("> " + line);
             Console.WriteLine(ShipTerminal.Submit(terminal, line));
         }
+    }
+
+    /// <summary>
+    /// As the loader does with a mod in its plugins folder: its assembly is loaded and each of its
+    /// plugins created.
+    /// </summary>
+    static void LoadMod(string name)
+    {
+        foreach (Type type in Assembly.Load(name).GetTypes())
+            if (typeof(BaseUnityPlugin).IsAssignableFrom(type)) Chainloader.LoadPlugin(type);
     }
 }

@@ -43,16 +43,19 @@ public static class ShipTerminal
         TerminalNode Moon(string moon, string description) { return Node("info " + moon, moon + "\n----------------------\n\n" + description + "\n\n"); }
 
         Page("help", "HelpCommands", ">MOONS\nTo see the list of moons the autopilot can route to.\n\n>STORE\nTo see the company store's selection of useful items.\n\n>BESTIARY\nTo see the list of wildlife on record.\n\n>STORAGE\nTo access objects placed into storage.\n\n>OTHER\nTo see the list of other commands\n\n");
-        Page("moons", "MoonsCatalogue", "Welcome to the exomoons catalogue.\nTo route the autopilot to a moon, use the word ROUTE.\nTo learn about any moon, use INFO.\n____________________________\n\n* The Company building   //   Buying at 100%.\n\n* Experimentation (Rainy)\n* Assurance (None)\n* Vow (Foggy)\n\n");
+        Page("moons", "MoonsCatalogue", "Welcome to the exomoons catalogue.\nTo route the autopilot to a moon, use the word ROUTE.\nTo learn about any moon, use INFO.\n____________________________\n\n* The Company building   //   Buying at 100%.\n\n* Experimentation (Rainy)\n* Assurance (None)\n* Vow (Foggy)\n* Solace (Meteor Shower)\n\n");
         Page("store", "0_StoreHub", "Welcome to the Company store.\nUse words BUY and INFO on any item.\nOrder items in bulk by typing a number.\n____________________________\n\n* Walkie-talkie  //  Price: $12\n* Flashlight  //  Price: $15\n* Shovel  //  Price: $30\n* Pro-flashlight  //  Price: $25 (20% OFF!)\n\n");
         Page("bestiary", "0_Bestiary", "BESTIARY\n\nTo access a creature file, type \"INFO\" after its name.\n---------------------------------\n\n* Snare flea\n\n");
         Page("other", "OtherCommands", "Other commands:\n\n>VIEW MONITOR\nTo toggle on AND off the main monitor's map cam\n\n>SCAN\nTo scan for the number of items left on the current planet.\n\n");
+        Page("sigurd", "0_LogsHub", "SIGURD\n\n* First log\n* Second log\n\n");
+        TerminalNode second = Node("LogFile2", "Second log\n\nThe sea is far too quiet.\n\n");
+        second.storyLogFileID = 1;
         TerminalNode log = Node("LogFile1", "First log\n\nToday I boarded the ship for the first time. The terminal is old, but it still works.\n\n");
         log.storyLogFileID = 0;
         TerminalNode flea = Node("SnareFleaFile", "Snare flea\n\nIt waits on the ceiling and drops onto the head of whoever walks below.\n\n");
         flea.creatureFileID = 0;
         flea.creatureName = "Snare flea";
-        Verb("view", ("first", log));
+        Verb("view", ("first", log), ("second", second));
         Verb("buy", ("walkie-talkie", Buy("walkie-talkies", 12)), ("flashlight", Buy("flashlights", 15)), ("shovel", Buy("shovels", 30)), ("pro-flashlight", Buy("pro-flashlights", 20)));
         Verb("route", ("experimentation", Route("41-Experimentation", "Rainy")), ("assurance", Route("220-Assurance", "None")), ("vow", Route("56-Vow", "Foggy")),
             ("company", Ask("route company", "Do you want to route the autopilot to the Company building?\n\nPlease CONFIRM or DENY.\n\n", 0, "Routing autopilot to the Company building.\n\n")));

@@ -127,13 +127,14 @@ namespace BepInEx.Bootstrap
         /// <summary>
         /// Lists the plugin, then creates it on its own game object, which runs its Awake.
         /// </summary>
-        public static T LoadPlugin<T>() where T : BaseUnityPlugin, new()
+        public static BaseUnityPlugin LoadPlugin(Type type)
         {
-            var info = new PluginInfo { Metadata = typeof(T).GetCustomAttribute<BepInPlugin>() };
+            var info = new PluginInfo { Metadata = type.GetCustomAttribute<BepInPlugin>() };
             PluginInfos[info.Metadata.GUID] = info;
-            T plugin = new GameObject("BepInEx_Manager").AddComponent<T>();
-            info.Instance = plugin;
-            return plugin;
+            info.Instance = (BaseUnityPlugin)new GameObject("BepInEx_Manager").AddComponent(type);
+            return info.Instance;
         }
+
+        public static T LoadPlugin<T>() where T : BaseUnityPlugin, new() { return (T)LoadPlugin(typeof(T)); }
     }
 }
