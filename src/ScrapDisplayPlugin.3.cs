@@ -269,9 +269,10 @@ public sealed partial class ScrapDisplayPlugin : BaseUnityPlugin
         string value = verb.Groups["verb"].Value;
         string result = value == "정렬" ? "sort" : value == "필터" ? "filter" : value == "미리보기" ? "preview" : value;
         string args = verb.Groups["args"].Value;
-        // Options are replaced only as whole whitespace-delimited tokens. The args keep their
-        // leading space, so joining them to the verb needs no separator.
-        foreach (var pair in TerminalUtilsOptions) args = Regex.Replace(args, "(?<!\\S)" + Regex.Escape(pair.Value) + "(?!\\S)", pair.Key);
+        // Options are replaced only as whole whitespace-delimited tokens, longest first so that
+        // "번호와 이름" is not taken by "이름". The args keep their leading space, so joining them
+        // to the verb needs no separator.
+        foreach (var pair in TerminalUtilsOptions.OrderByDescending(option => option.Value.Length)) args = Regex.Replace(args, "(?<!\\S)" + Regex.Escape(pair.Value) + "(?!\\S)", pair.Key);
         return result + args;
     }
 
