@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Runtime.CompilerServices;
 using BepInEx;
 using BepInEx.Bootstrap;
 using LCKP;
@@ -10,7 +11,9 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// The plugin loads once per process, as in the game, here with the MaruBuri font config in place.
+/// The plugin loads once per process, as in the game, here with the MaruBuri font config in place and
+/// the TerminalFormatter mod's assembly loaded, so that the plugin patches its methods; the mod's own
+/// plugin is not started, so the terminal keeps its vanilla pages.
 /// </summary>
 static class Loaded
 {
@@ -23,13 +26,14 @@ static class Loaded
     /// <summary>
     /// Every test runs behind the load, whichever runs first.
     /// </summary>
-    [System.Runtime.CompilerServices.ModuleInitializer]
-    internal static void Load() { System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(Loaded).TypeHandle); }
+    [ModuleInitializer]
+    internal static void Load() { RuntimeHelpers.RunClassConstructor(typeof(Loaded).TypeHandle); }
 
     static Loaded()
     {
         Paths.ConfigPath = Directory.CreateTempSubdirectory("lckp-config").FullName;
         File.WriteAllText(Path.Combine(Paths.ConfigPath, "lekakid.lcfontpatcher.cfg"), "[Fonts]\nFontAssetsPath = FontPatcher/MaruBuri\n");
+        RuntimeHelpers.RunClassConstructor(typeof(TerminalFormatter.Nodes.Store).TypeHandle);
         ScrapDisplayPlugin plugin = null;
         Log = Capture(() => plugin = Chainloader.LoadPlugin<ScrapDisplayPlugin>());
         Plugin = plugin;
