@@ -4,6 +4,7 @@ using System.Reflection;
 using BepInEx;
 using BepInEx.Bootstrap;
 using LCKP;
+using TMPro;
 
 /// <summary>
 /// What the loader and the game do: load the plugin, then open the ship's terminal and submit each
@@ -23,12 +24,24 @@ public static class Program
         if (mods.Contains("Companion")) LoadMod("Companion");
         Terminal terminal = ShipTerminal.Create();
         terminal.BeginUsingTerminal();
-        Console.WriteLine(terminal.screenText.text);
+        Show(terminal);
         for (string line; (line = Console.ReadLine()) != null;)
         {
             Console.WriteLine("> " + line);
-            Console.WriteLine(ShipTerminal.Submit(terminal, line));
+            ShipTerminal.Submit(terminal, line);
+            Show(terminal);
         }
+    }
+
+    /// <summary>
+    /// The screen, then what mods show beside it on the terminal (their panels and settings).
+    /// </summary>
+    static void Show(Terminal terminal)
+    {
+        Console.WriteLine(terminal.screenText.text);
+        foreach (TMP_Text text in terminal.GetComponentsInChildren<TMP_Text>(false))
+            if (!text.transform.IsChildOf(terminal.screenText.transform) && text.text.Length > 0)
+                Console.WriteLine("[" + text.transform.parent.name + "/" + text.name + "] " + text.text);
     }
 
     /// <summary>

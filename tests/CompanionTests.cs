@@ -75,7 +75,7 @@ public class CompanionTests
         try
         {
             string log = Loaded.Capture(() => { Loaded.Round.Start(); Loaded.Round.Start(); });
-            Assert.Single(log.Split('\n').Where(line => line.Contains("Untranslated item: Mystery crate")));
+            Assert.Single(log.Split('\n'), line => line.Contains("Untranslated item: Mystery crate"));
             Assert.DoesNotContain("Gold bar", log);
         }
         finally { LocalizationApi.ItemSpawned = null; }

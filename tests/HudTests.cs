@@ -132,7 +132,7 @@ public class HudTests
     {
         var item = new Item { itemName = "Odd trinket" };
         string log = Loaded.Capture(() => { Assert.Null(ScrapDisplayPlugin.TranslatedName(item)); ScrapDisplayPlugin.TranslatedName(item); });
-        Assert.Single(log.Split('\n').Where(line => line.Contains("Untranslated item: Odd trinket")));
+        Assert.Single(log.Split('\n'), line => line.Contains("Untranslated item: Odd trinket"));
         Assert.Equal("열쇠", ScrapDisplayPlugin.TranslatedName(new Item { itemName = "Key" }));
         Assert.Equal("Odd trinket", ScrapDisplayPlugin.ItemName(item));
     }

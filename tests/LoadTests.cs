@@ -8,6 +8,7 @@ public class LoadTests
     {
         Assert.Contains("LCKP 1.0.15: vanilla localization, fonts and TerminalFormatter compatibility.", Loaded.Log);
         Assert.DoesNotContain("[Warning", Loaded.Log);
+        Assert.Contains("BaconTerminal compatibility: Korean pages", Loaded.Log);
         Assert.Same(Loaded.Plugin, ScrapDisplayPlugin.instance);
     }
 
@@ -20,6 +21,7 @@ public class LoadTests
         Assert.Contains(">MOONS", english);
         string korean = Loaded.RunExample("위성\n도움말\n", new (string, string)[0]);
         Assert.Contains("* 실험실 (비)", korean);
+        Assert.DoesNotContain("BaconTerminal", korean);
         Assert.Contains(">위성", korean);
     }
 }

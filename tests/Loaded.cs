@@ -11,9 +11,10 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// The plugin loads once per process, as in the game, here with the MaruBuri font config in place and
-/// the TerminalFormatter mod's assembly loaded, so that the plugin patches its methods; the mod's own
-/// plugin is not started, so the terminal keeps its vanilla pages.
+/// The plugin loads once per process, as in the game, here with the MaruBuri font config in place,
+/// the TerminalFormatter mod's assembly loaded, so that the plugin patches its methods (the mod's own
+/// plugin is not started), and BaconTerminal listed with its classic pages: the terminal keeps its
+/// vanilla pages.
 /// </summary>
 static class Loaded
 {
@@ -34,8 +35,13 @@ static class Loaded
         Paths.ConfigPath = Directory.CreateTempSubdirectory("lckp-config").FullName;
         File.WriteAllText(Path.Combine(Paths.ConfigPath, "lekakid.lcfontpatcher.cfg"), "[Fonts]\nFontAssetsPath = FontPatcher/MaruBuri\n");
         RuntimeHelpers.RunClassConstructor(typeof(TerminalFormatter.Nodes.Store).TypeHandle);
+        BaconTerminal.TerminalLook.ModernPages = false;
         ScrapDisplayPlugin plugin = null;
-        Log = Capture(() => plugin = Chainloader.LoadPlugin<ScrapDisplayPlugin>());
+        Log = Capture(() =>
+        {
+            Chainloader.LoadPlugin<BaconTerminal.Plugin>();
+            plugin = Chainloader.LoadPlugin<ScrapDisplayPlugin>();
+        });
         Plugin = plugin;
         Hud = new GameObject("Systems").AddComponent<HUDManager>();
         Round = new GameObject("StartOfRound").AddComponent<StartOfRound>();
