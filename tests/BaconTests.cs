@@ -102,6 +102,14 @@ public class BaconTests
         Assert.Equal("보우", ScrapDisplayPlugin.PreviewBaconStarMapComposition("보우", terminal));
     }
 
+    [Fact]
+    public void FormatterPagesKeepTheirMoonInfoBlockInEnglish()
+    {
+        Assert.Equal("* 실험실 (비)\nMOON 정보\n* Experimentation (비)",
+            ScrapDisplayPlugin.LocalizeTerminalPage("* Experimentation (Rainy)\nMOON INFO\n* Experimentation (Rainy)", null, "Moons"));
+        Assert.Equal("* 실험실 (비)", ScrapDisplayPlugin.LocalizeTerminalPage("* Experimentation (Rainy)", null, "Moons"));
+    }
+
     [Theory]
     [InlineData("Original", "기본")]
     [InlineData("classic", "기존 방식")]
