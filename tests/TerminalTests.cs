@@ -27,6 +27,7 @@ public class TerminalTests
         Assert.Contains("동물상: 소수 종이 우세합니다.", Type("실험실 정보"));
         Assert.Contains("오늘 처음으로 함선에 탔다.", Type("보기 첫 번째 기록"));
         Assert.Contains("명령 대상이 없거나", Type("바나나"));
+        Assert.Contains("명령 대상이 없거나", Type(""));
     }
 
     [Theory]
