@@ -108,7 +108,7 @@ namespace UnityEngine
         public T GetComponentInParent<T>() { return gameObject.GetComponentInParent<T>(); }
     }
 
-    public sealed class Transform : Component, IEnumerable
+    public sealed class Transform : Component
     {
         internal readonly List<Transform> children = new List<Transform>();
 
@@ -130,8 +130,6 @@ namespace UnityEngine
                 if (current == ancestor) return true;
             return false;
         }
-
-        public IEnumerator GetEnumerator() { return children.GetEnumerator(); }
     }
 
     public class Behaviour : Component { }
