@@ -25,11 +25,15 @@ public class MoonScreenTests
     public void MapScreenLandingAndMonitorsReadInKorean()
     {
         Land("20-Adamance");
-        Assert.Equal("궤도 비행 중: 20-아담스 (Adamance)\n인구: 버려짐\n환경: 숲이 우거진 협곡. 짙은 안개가 자주 낍니다.\n동물상: 다양함\n날씨: 안개", Loaded.Round.screenLevelDescription.text);
+        Assert.StartsWith("궤도 비행 중: 20-아담스 (Adamance)\n유해생물이 적었던 이전 시즌들과 달리 생명체가 우글거립니다.", Loaded.Round.screenLevelDescription.text);
+        Assert.EndsWith("\n날씨: 안개", Loaded.Round.screenLevelDescription.text);
         Assert.Equal("행성: 20-아담스 (Adamance)", Loaded.Hud.planetInfoHeaderText.text);
-        Assert.StartsWith("인구: 버려짐\n환경:", Loaded.Hud.planetInfoSummaryText.text);
+        Assert.StartsWith("유해생물이 적었던", Loaded.Hud.planetInfoSummaryText.text);
         Assert.Equal("안전", Loaded.Hud.planetRiskLevelText.text);
         Assert.Equal("위험도:", Hazard());
+        Land("68-Artifice");
+        Assert.Contains("\n지상은 지금 매우 황량하고 적대적입니다. 생각보다 이쪽이 안전합니다.\n날씨: 안개", Loaded.Round.screenLevelDescription.text);
+        Assert.StartsWith("지상은 지금 매우 황량하고 적대적입니다. 생각보다 이쪽이 안전합니다.\n", Loaded.Hud.planetInfoSummaryText.text);
         Land("20-Adamance", "Meteor Shower");
         Assert.EndsWith("날씨: Meteor Shower", Loaded.Round.screenLevelDescription.text);
         new GameObject("TimeOfDay").AddComponent<TimeOfDay>().UpdateProfitQuotaCurrentTime();

@@ -24,7 +24,7 @@ public class TerminalTests
         Assert.Contains("주문 완료: 철제 삽 2개", Type("확"));
         Assert.Contains("41-실험실 항로 설정 비용", Type("항로 실험실"));
         Assert.Contains("Cancelled order.", Type("ㄴㄴ"));
-        Assert.Contains("동물상: 소수 종이 우세합니다.", Type("실험실 정보"));
+        Assert.Contains("거대한 개미가 있으니 조심하세요.", Type("실험실 정보"));
         Assert.Contains("오늘 처음으로 함선에 탔다.", Type("보기 첫 번째 기록"));
         Assert.Contains("명령 대상이 없거나", Type("바나나"));
         Assert.Contains("명령 대상이 없거나", Type(""));
