@@ -65,9 +65,10 @@ public class MenuTests
         Assert.Equal("Bob 님이 추방되었습니다.", pause.kickNotificationText.text);
 
         SaveFileUISlot save = Add<SaveFileUISlot>();
-        save.fileStatsText = Label(save.gameObject, "Days: 12\n$1,250 Collected");
+        save.fileStatsText = Label(save.gameObject, "");
+        save.daysSpent = 12;
         save.OnEnable();
-        Assert.Equal("12일\n$1,250 Collected", save.fileStatsText.text);
+        Assert.Equal("12일", save.fileStatsText.text);
         KepRemapPanel keys = Add<KepRemapPanel>();
         keys.remappableKeys.Add(new RemappableKey { ControlName = "Jump" });
         keys.LoadKeybindsUI();

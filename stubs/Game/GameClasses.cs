@@ -476,7 +476,7 @@ public class SaveFileUISlot : MonoBehaviour
     public TextMeshProUGUI fileStatsText;
     public int daysSpent;
 
-    public void OnEnable() { }
+    public void OnEnable() { fileStatsText.text = "Days: " + daysSpent; }
 
     public void SetChallengeFileSettings() { }
 }
