@@ -25,15 +25,16 @@ public static class ShipTerminal
         TerminalKeyword Add(TerminalKeyword keyword) { keywords.Add(keyword); return keyword; }
         TerminalNode Ask(string name, string text, int cost, string done)
         {
-            TerminalNode node = Node(name, text);
+            TerminalNode node = Node(name, text), confirmed = Node(name + "Confirmed", done);
             node.itemCost = cost;
-            node.terminalOptions = new[] { new CompatibleNoun { noun = confirm, result = Node(name + "Confirmed", done) }, new CompatibleNoun { noun = deny, result = denied } };
+            confirmed.buyItems = cost > 0;
+            node.terminalOptions = new[] { new CompatibleNoun { noun = confirm, result = confirmed }, new CompatibleNoun { noun = deny, result = denied } };
             return node;
         }
         TerminalNode Buy(string plural, int price)
         {
             return Ask("buy " + plural, "You have requested to order " + plural + ". Amount: [variableAmount].\nTotal cost of items: $[totalCost].\n\nPlease CONFIRM or DENY.\n\n", price,
-                "Ordered [variableAmount] " + plural + ". Your new balance is $[totalCost].\n\nOur contractors enjoy fast, free shipping while on the job! Any purchased items will arrive hourly at your approximate location.\n\n");
+                "Ordered [variableAmount] " + plural + ". Your new balance is $[playerCredits].\n\nOur contractors enjoy fast, free shipping while on the job! Any purchased items will arrive hourly at your approximate location.\n\n");
         }
         TerminalNode Route(string moon, string weather)
         {
@@ -65,6 +66,8 @@ public static class ShipTerminal
             ("snare flea", flea));
         terminal.terminalNodes.allKeywords = keywords.ToArray();
         terminal.terminalNodes.specialNodes.Add(Node("NotFound", "There was no object supplied with the action, or your word was typed incorrectly or does not exist.\n\n"));
+        terminal.terminalNodes.specialNodes.Add(Node("CannotAfford", "You could not afford these items!\nYour balance is $[playerCredits]. Total cost of these items is $[totalCost].\n\n"));
+        terminal.groupCredits = 100;
         return terminal;
     }
 

@@ -368,6 +368,10 @@ public class TerminalNode : ScriptableObject
     public int creatureFileID = -1;
     public string creatureName;
     public int itemCost;
+    /// <summary>
+    /// Loading this node orders what the page before it asked for: its total is taken off the group's credits.
+    /// </summary>
+    public bool buyItems;
     public CompatibleNoun[] terminalOptions;
 }
 
@@ -389,6 +393,9 @@ public class CompatibleNoun
 public class TerminalNodesList : ScriptableObject
 {
     public TerminalKeyword[] allKeywords = new TerminalKeyword[0];
+    /// <summary>
+    /// The not-found page, then the cannot-afford page.
+    /// </summary>
     public List<TerminalNode> specialNodes = new List<TerminalNode>();
 }
 
@@ -399,6 +406,8 @@ public class Terminal : MonoBehaviour
     public bool terminalInUse;
     public int textAdded;
     public int playerDefinedAmount = 1;
+    public int groupCredits;
+    public int totalCost;
     public TerminalNode currentNode;
 
     void Awake()
@@ -454,11 +463,14 @@ public class Terminal : MonoBehaviour
 
     public string RemovePunctuation(string s)
     {
-        return new string(s.Where(character => !char.IsPunctuation(character)).ToArray()).ToLowerInvariant();
+        return new string(s.Where(character => character == '-' || !char.IsPunctuation(character)).ToArray()).ToLowerInvariant();
     }
 
     public void LoadNewNode(TerminalNode node)
     {
+        if (!node.buyItems) totalCost = node.itemCost * playerDefinedAmount;
+        else if (totalCost > groupCredits) node = terminalNodes.specialNodes[1];
+        else groupCredits -= totalCost;
         currentNode = node;
         screenText.text = TextPostProcess(node.displayText, node);
         textAdded = 0;
@@ -467,7 +479,7 @@ public class Terminal : MonoBehaviour
     public string TextPostProcess(string modifiedDisplayText, TerminalNode node)
     {
         return modifiedDisplayText.Replace("[variableAmount]", playerDefinedAmount.ToString())
-            .Replace("[totalCost]", (node.itemCost * playerDefinedAmount).ToString());
+            .Replace("[totalCost]", totalCost.ToString()).Replace("[playerCredits]", groupCredits.ToString());
     }
 }
 
