@@ -22,6 +22,13 @@ public static class Program
         foreach (string mod in mods) if (mod != "Companion") LoadMod(mod);
         Chainloader.LoadPlugin<ScrapDisplayPlugin>();
         if (mods.Contains("Companion")) LoadMod("Companion");
+        // The scrap lying on the moon, which the scan finds.
+        foreach ((string name, int value) in new[] { ("Gold bar", 40), ("Large axle", 80) })
+        {
+            GrabbableObject scrap = new UnityEngine.GameObject(name).AddComponent<GrabbableObject>();
+            scrap.itemProperties = new Item { itemName = name };
+            scrap.scrapValue = value;
+        }
         Terminal terminal = ShipTerminal.Create();
         terminal.BeginUsingTerminal();
         Show(terminal);

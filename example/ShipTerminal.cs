@@ -48,6 +48,8 @@ public static class ShipTerminal
         Page("store", "0_StoreHub", "Welcome to the Company store.\nUse words BUY and INFO on any item.\nOrder items in bulk by typing a number.\n____________________________\n\n* Walkie-talkie  //  Price: $12\n* Flashlight  //  Price: $15\n* Shovel  //  Price: $30\n* Pro-flashlight  //  Price: $25 (20% OFF!)\n\n");
         Page("bestiary", "0_Bestiary", "BESTIARY\n\nTo access a creature file, type \"INFO\" after its name.\n---------------------------------\n\n* Snare flea\n\n");
         Page("other", "OtherCommands", "Other commands:\n\n>VIEW MONITOR\nTo toggle on AND off the main monitor's map cam\n\n>SCAN\nTo scan for the number of items left on the current planet.\n\n");
+        Page("scan", "ScanInfo", "There are [scrapCount] objects outside the ship, totalling at an approximate value of $[scrapValue].\n\n");
+        Page("storage", "ItemsInStorage", "STORAGE\n\n* Record player\n* Cozy lights\n\n");
         Page("sigurd", "0_LogsHub", "SIGURD\n\n* First log\n* Second log\n\n");
         TerminalNode second = Node("LogFile2", "Second log\n\nThe sea is far too quiet.\n\n");
         second.storyLogFileID = 1;
@@ -59,6 +61,7 @@ public static class ShipTerminal
         Verb("view", ("first", log), ("second", second));
         Verb("buy", ("walkie-talkie", Buy("walkie-talkies", 12)), ("flashlight", Buy("flashlights", 15)), ("shovel", Buy("shovels", 30)), ("pro-flashlight", Buy("pro-flashlights", 20)));
         Verb("route", ("experimentation", Route("41-Experimentation", "Rainy")), ("assurance", Route("220-Assurance", "None")), ("vow", Route("56-Vow", "Foggy")),
+            ("embrion", Node("RouteLocked", "Route to 5-Embrion is currently locked.\n\n")),
             ("company", Ask("route company", "Do you want to route the autopilot to the Company building?\n\nPlease CONFIRM or DENY.\n\n", 0, "Routing autopilot to the Company building.\n\n")));
         Verb("info", ("experimentation", Moon("41-Experimentation", "POPULATION: Abandoned.\nCONDITIONS: Arid. Thick haze, worsened by industrial artifacts.\nFAUNA: Dominated by a few species.")),
             ("assurance", Moon("220-Assurance", "POPULATION: Abandoned.\nCONDITIONS: Rocky plains with strong winds.\nFAUNA: Unknown.")),

@@ -8,7 +8,18 @@ public class FormatterTests
     [Fact]
     public void FormatterPagesAndInputReadInKorean()
     {
-        string shown = Loaded.RunExample("상점\n위성\n정렬 가격\n", new (string, string)[0], "--with", "TerminalFormatter");
+        string shown = Loaded.RunExample("상점\n위성\n정렬 가격\n구매 철제삽 2\n확\n구매 철제삽 3\n확\n항로 실험실\n확\n항로 엠브리온\n생물도감\n스캔\n보관함\n",
+            new (string, string)[0], "--with", "TerminalFormatter");
+        Assert.Contains("  위성 목록\n", shown);
+        Assert.Contains("  구매 확인\n\n<pos=2%>상품:<pos=30%>철제 삽\n<pos=2%>수량:<pos=30%>2\n<pos=2%>총액:<pos=30%>$60 (구매 후 $40)\n", shown);
+        Assert.Contains("  구매 완료\n\n<pos=2%>상품:<pos=30%>철제 삽\n<pos=2%>수량:<pos=30%>2\n<pos=2%>총액:<pos=30%>$60\n<pos=2%>크레딧:<pos=30%>$40\n", shown);
+        Assert.Contains("  크레딧 부족\n\n<pos=2%>총액:<pos=30%>$90\n<pos=2%>크레딧:<pos=30%>$40\n", shown);
+        Assert.Contains("  항로 설정 확인\n\n<pos=2%>위성:<pos=30%>41-실험실\n<pos=2%>날씨:<pos=30%>비\n<pos=2%>총액:<pos=30%>$0 (항로 설정 후 $40)\n", shown);
+        Assert.Contains("  항로 설정 완료\n\n<pos=2%>위성:<pos=30%>41-실험실\n", shown);
+        Assert.Contains("  잠긴 항로\n\n<pos=2%>위성:<pos=30%>5-엠브리온\n", shown);
+        Assert.Contains("  생물도감\n\n스캔 #0: 올무벼룩\n", shown);
+        Assert.Contains("<pos=2%>금괴<pos=61%>$40\n<pos=2%>큰 차축<pos=61%>$80\n\n스크랩 2개 발견 (약 $120).", shown);
+        Assert.Contains("  보관함\n\n<pos=2%>레코드 플레이어\n<pos=2%>아늑한 조명\n", shown);
         Assert.Contains("<pos=2%>이름<pos=61%>가격\n<pos=2%>* 무전기<pos=61%>$12", shown);
         Assert.Contains("<pos=2%>* 철제 삽<pos=61%>$30", shown);
         Assert.Contains("<pos=2%>41-실험실<pos=43%>비", shown);

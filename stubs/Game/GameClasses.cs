@@ -478,7 +478,9 @@ public class Terminal : MonoBehaviour
 
     public string TextPostProcess(string modifiedDisplayText, TerminalNode node)
     {
+        GrabbableObject[] scrap = UnityEngine.Object.FindObjectsOfType<GrabbableObject>(false).Where(item => item.scrapValue > 0).ToArray();
         return modifiedDisplayText.Replace("[variableAmount]", playerDefinedAmount.ToString())
+            .Replace("[scrapCount]", scrap.Length.ToString()).Replace("[scrapValue]", scrap.Sum(item => item.scrapValue).ToString())
             .Replace("[totalCost]", totalCost.ToString()).Replace("[playerCredits]", groupCredits.ToString());
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for the TerminalFormatter mod, with the ConsoleTables and TerminalUtils types it brings:
-// its store and moons pages, built with Header and ConsoleTable from the terminal's content, take the
-// place of the vanilla pages; TerminalUtils reads "sort", "filter" and "preview" commands and finds
-// scroll stops with its pattern.
+// its store, moons, buy, order, route, bestiary, scan and storage pages, built with Header and
+// ConsoleTable from the node and the terminal's content, take the place of the vanilla pages;
+// TerminalUtils reads "sort", "filter" and "preview" commands and finds scroll stops with its pattern.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -21,7 +21,12 @@ namespace TerminalFormatter
         static readonly Dictionary<string, Func<TerminalNode, string>> Pages = new Dictionary<string, Func<TerminalNode, string>>
         {
             { "0_StoreHub", node => new Nodes.Store().GetNodeText(node) },
-            { "MoonsCatalogue", node => new Nodes.Moons().GetNodeText(node) }
+            { "MoonsCatalogue", node => new Nodes.Moons().GetNodeText(node) },
+            { "0_Bestiary", node => new Nodes.Bestiary().GetNodeText(node) },
+            { "ScanInfo", node => new Nodes.Scan().GetNodeText(node) },
+            { "ItemsInStorage", node => new Nodes.Storage().GetNodeText(node) },
+            { "CannotAfford", node => new Nodes.CannotAfford().GetNodeText(node) },
+            { "RouteLocked", node => new Nodes.RouteLocked().GetNodeText(node) }
         };
 
         void Awake()
@@ -35,11 +40,33 @@ namespace TerminalFormatter
         {
             Terminal = __instance;
             if (Pages.TryGetValue(node.name, out Func<TerminalNode, string> page)) __instance.screenText.text = page(node);
+            else if (node.buyItems) __instance.screenText.text = new Nodes.BuyAfter().GetNodeText(node);
+            else if (Nouns("buy").Any(item => item.result == node)) __instance.screenText.text = new Nodes.Buy().GetNodeText(node);
+            else if (Route(node).Success) __instance.screenText.text = new Nodes.Route().GetNodeText(node);
+            else if (Route(Asking("route", node)).Success) __instance.screenText.text = new Nodes.RouteAfter().GetNodeText(node);
         }
 
         internal static CompatibleNoun[] Nouns(string verb)
         {
             return Terminal.terminalNodes.allKeywords.First(keyword => keyword.word == verb).compatibleNouns;
+        }
+
+        /// <summary>
+        /// The page of the verb whose CONFIRM leads to this node.
+        /// </summary>
+        internal static TerminalNode Asking(string verb, TerminalNode node)
+        {
+            return Nouns(verb).Select(noun => noun.result).FirstOrDefault(asked => asked.terminalOptions != null && asked.terminalOptions.Any(option => option.noun.word == "confirm" && option.result == node));
+        }
+
+        internal static string Item(TerminalNode asked)
+        {
+            return CultureInfo.InvariantCulture.TextInfo.ToTitleCase(Nouns("buy").First(item => item.result == asked).noun.word);
+        }
+
+        internal static Match Route(TerminalNode node)
+        {
+            return Regex.Match(node?.displayText ?? "", @"route to (?<name>\S+) is .*?currently (?<weather>.+?) on this moon", RegexOptions.Singleline);
         }
     }
 
@@ -78,10 +105,113 @@ namespace TerminalFormatter.Nodes
             var table = new ConsoleTables.ConsoleTable("Name", "Weather");
             foreach (CompatibleNoun moon in Plugin.Nouns("route"))
             {
-                Match route = Regex.Match(moon.result.displayText, @"route to (?<name>\S+) is .*?currently (?<weather>.+?) on this moon", RegexOptions.Singleline);
+                Match route = Plugin.Route(moon.result);
                 if (route.Success) table.AddRow(route.Groups["name"].Value, route.Groups["weather"].Value);
             }
             return new Header().CreateHeaderWithoutLines("MOONS CATALOGUE", 40) + table.ToStringCustomDecoration(true, true, false);
+        }
+    }
+
+    public class Buy
+    {
+        public string GetNodeText(TerminalNode node)
+        {
+            Terminal terminal = Plugin.Terminal;
+            var table = new ConsoleTables.ConsoleTable("", "").AddRow("ITEM:", Plugin.Item(node)).AddRow("AMOUNT:", terminal.playerDefinedAmount)
+                .AddRow("TOTAL:", "$" + terminal.totalCost + " ($" + (terminal.groupCredits - terminal.totalCost) + " after purchase)");
+            return new Header().CreateHeaderWithoutLines("CONFIRM PURCHASE", 40) + table.ToStringCustomDecoration(false, false, false) + "\nPlease CONFIRM or DENY.\n\n";
+        }
+    }
+
+    public class BuyAfter
+    {
+        public string GetNodeText(TerminalNode node)
+        {
+            Terminal terminal = Plugin.Terminal;
+            var table = new ConsoleTables.ConsoleTable("", "").AddRow("ITEM:", Plugin.Item(Plugin.Asking("buy", node))).AddRow("AMOUNT:", terminal.playerDefinedAmount)
+                .AddRow("TOTAL:", "$" + terminal.totalCost).AddRow("CREDITS:", "$" + terminal.groupCredits);
+            return new Header().CreateHeaderWithoutLines("PURCHASE COMPLETE", 40) + table.ToStringCustomDecoration(false, false, false);
+        }
+    }
+
+    public class CannotAfford
+    {
+        public string GetNodeText(TerminalNode node)
+        {
+            var table = new ConsoleTables.ConsoleTable("", "").AddRow("TOTAL:", "$" + Plugin.Terminal.totalCost).AddRow("CREDITS:", "$" + Plugin.Terminal.groupCredits);
+            return new Header().CreateHeaderWithoutLines("INSUFFICIENT CREDITS", 40) + table.ToStringCustomDecoration(false, false, false);
+        }
+    }
+
+    public class Route
+    {
+        public string GetNodeText(TerminalNode node)
+        {
+            Terminal terminal = Plugin.Terminal;
+            Match route = Plugin.Route(node);
+            var table = new ConsoleTables.ConsoleTable("", "").AddRow("PLANET:", route.Groups["name"].Value).AddRow("WEATHER:", route.Groups["weather"].Value)
+                .AddRow("TOTAL:", "$" + terminal.totalCost + " ($" + (terminal.groupCredits - terminal.totalCost) + " after routing)");
+            return new Header().CreateHeaderWithoutLines("CONFIRM ROUTE", 40) + table.ToStringCustomDecoration(false, false, false) + "\nPlease CONFIRM or DENY.\n\n";
+        }
+    }
+
+    public class RouteAfter
+    {
+        public string GetNodeText(TerminalNode node)
+        {
+            Match route = Plugin.Route(Plugin.Asking("route", node));
+            var table = new ConsoleTables.ConsoleTable("", "").AddRow("PLANET:", route.Groups["name"].Value).AddRow("WEATHER:", route.Groups["weather"].Value)
+                .AddRow("CREDITS:", "$" + Plugin.Terminal.groupCredits);
+            return new Header().CreateHeaderWithoutLines("ROUTE CONFIRMED", 40) + table.ToStringCustomDecoration(false, false, false);
+        }
+    }
+
+    public class RouteLocked
+    {
+        public string GetNodeText(TerminalNode node)
+        {
+            var table = new ConsoleTables.ConsoleTable("", "").AddRow("PLANET:", Regex.Match(node.displayText, "Route to (.+?) is currently locked").Groups[1].Value);
+            return new Header().CreateHeaderWithoutLines("ROUTE LOCKED", 40) + table.ToStringCustomDecoration(false, false, false);
+        }
+    }
+
+    /// <summary>
+    /// A line for each creature file: its scan number and name.
+    /// </summary>
+    public class Bestiary
+    {
+        public string GetNodeText(TerminalNode node)
+        {
+            return new Header().CreateHeaderWithoutLines("BESTIARY", 40) + string.Join("", Plugin.Nouns("info").Select(noun => noun.result)
+                .Where(file => file.creatureFileID >= 0).Select(file => "scanID #" + file.creatureFileID + ": " + file.creatureName + "\n"));
+        }
+    }
+
+    /// <summary>
+    /// The scrap lying in the scene, with its value.
+    /// </summary>
+    public class Scan
+    {
+        public string GetNodeText(TerminalNode node)
+        {
+            GrabbableObject[] scrap = UnityEngine.Object.FindObjectsOfType<GrabbableObject>(false).Where(item => item.scrapValue > 0).ToArray();
+            var table = new ConsoleTables.ConsoleTable("Name", "Price");
+            foreach (GrabbableObject item in scrap) table.AddRow(item.itemProperties.itemName, "$" + item.scrapValue);
+            return new Header().CreateHeaderWithoutLines("SCANNING MOON", 40) + table.ToStringCustomDecoration(true, true, false)
+                + "\nFound " + scrap.Length + " scrap item" + (scrap.Length == 1 ? "" : "s") + ", worth about $" + scrap.Sum(item => item.scrapValue) + ".\n\n";
+        }
+    }
+
+    /// <summary>
+    /// The objects the vanilla storage page lists, one "* " line each.
+    /// </summary>
+    public class Storage
+    {
+        public string GetNodeText(TerminalNode node)
+        {
+            var table = new ConsoleTables.ConsoleTable("");
+            foreach (Match item in Regex.Matches(node.displayText, @"(?m)^\* (.+?)\s*$")) table.AddRow(item.Groups[1].Value);
+            return new Header().CreateHeaderWithoutLines("STORAGE", 40) + table.ToStringCustomDecoration(false, false, false);
         }
     }
 }
