@@ -135,9 +135,10 @@ public sealed partial class ScrapDisplayPlugin : BaseUnityPlugin
             int split = moonInfo < 0 ? -1 : text.LastIndexOf('\n', moonInfo);
             string englishTail = split < 0 ? "" : text.Substring(split);
             string translatedHead = split < 0 ? text : text.Substring(0, split);
-            // The tail skips the page localizer but still passes through the outer
-            // TranslateBaconText.
-            return TranslateBaconText(DispatchTerminalPage(TranslateBaconText(translatedHead), node, formatter) + englishTail);
+            // The head reaches the page localizer in English, so its sentences match before
+            // TranslateBaconText relabels the commands in them. The tail skips the page localizer
+            // but still passes through the outer TranslateBaconText.
+            return TranslateBaconText(DispatchTerminalPage(translatedHead, node, formatter) + englishTail);
         }
         return DispatchTerminalPage(text, node, formatter);
     }

@@ -36,6 +36,12 @@ public class BaconTests
             Assert.Equal("> 어슈어", Shown(terminal, "Prompt"));
         }
         finally { TerminalLook.ModernPages = false; }
+        string shown = Loaded.RunExample("도움말\n항로 실험실\n상점\n위성\n", new (string, string)[0], "--with", "BaconTerminal", "--with", "TerminalFormatter");
+        Assert.Contains("\n위성 이름을 입력하면 항로를 설정합니다. 정보로 자세한 정보를 봅니다.\n", shown);
+        Assert.Contains("<pos=2%>위성:<pos=30%>41-실험실\n<pos=2%>날씨:<pos=30%>비\n<pos=2%>총액:<pos=30%>$0 (항로 설정 후 $100)\n\n확인[C] 또는 취소[D]를 입력하세요.\n\n"
+            + "<color=#FF0000>비</color>\n비: 매입가 1.2배\n비: 출현 수량 1.1배\n$ 수량 x\n회사에서 스크랩을 100%에 매입합니다.\n예상 수익: 약 $120 (2개)\n하루 길이: 12분\n시설 - 저택\n", shown);
+        Assert.Contains("> 상점\n<pos=2%>장비<pos=54%><pos=67%>가격<pos=85%>\n", shown);
+        Assert.Contains("> 위성\n<pos=2%>위성<pos=43%><pos=43%>날씨<pos=62%>\n", shown);
     }
 
     [Theory]

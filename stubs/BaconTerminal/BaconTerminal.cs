@@ -1,7 +1,9 @@
 // Stand-in for the BaconTerminal mod: its modern moons and store pages (table cells through the static
-// PadRight and PadLeft, names through Fit), its help and route detail texts, its settings dropdowns
-// and its star map, shown on the ship's terminal.
+// PadRight and PadLeft, names through Fit), its help text on the help page and its route details on
+// the route page, its settings dropdowns and its star map, shown on the ship's terminal. Its pages
+// are written after TerminalFormatter's.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text;
@@ -22,7 +24,7 @@ namespace BaconTerminal
         {
             var harmony = new Harmony("baconterminal");
             harmony.Patch(AccessTools.Method(typeof(Terminal), "BeginUsingTerminal"), postfix: new HarmonyMethod(typeof(Plugin), nameof(Open)));
-            harmony.Patch(AccessTools.Method(typeof(Terminal), "LoadNewNode"), new HarmonyMethod(typeof(Plugin), nameof(ReadTyped)), new HarmonyMethod(typeof(Plugin), nameof(ShowPage)));
+            harmony.Patch(AccessTools.Method(typeof(Terminal), "LoadNewNode"), new HarmonyMethod(typeof(Plugin), nameof(ReadTyped)), new HarmonyMethod(typeof(Plugin), nameof(ShowPage)) { after = new[] { "TerminalFormatter" } });
         }
 
         static void Open(Terminal __instance)
@@ -39,6 +41,9 @@ namespace BaconTerminal
             StarMapUi map = __instance.GetComponentsInChildren<StarMapUi>(true).FirstOrDefault();
             if (!TerminalLook.ModernPages) return;
             if (node.name == "0_StoreHub") __instance.screenText.text = ModernPages.StorePage();
+            if (node.name == "HelpCommands") __instance.screenText.text += TerminalHelp.Text() + "\n\n";
+            Match route = Route(node);
+            if (route.Success) __instance.screenText.text += RouteDetails.Page(route.Groups["weather"].Value);
             if (node.name == "MoonsCatalogue")
             {
                 __instance.screenText.text = ModernPages.MoonsPage() + TerminalHelp.MoonPageLines() + "\n";
@@ -54,9 +59,13 @@ namespace BaconTerminal
 
         internal static (string Name, string Weather, int Cost)[] Moons()
         {
-            return Terminal.terminalNodes.allKeywords.First(keyword => keyword.word == "route").compatibleNouns
-                .Select(moon => Regex.Match(moon.result.displayText, @"route to (?<name>\S+) is .*?currently (?<weather>.+?) on this moon", RegexOptions.Singleline))
+            return Terminal.terminalNodes.allKeywords.First(keyword => keyword.word == "route").compatibleNouns.Select(moon => Route(moon.result))
                 .Where(route => route.Success).Select(route => (route.Groups["name"].Value, route.Groups["weather"].Value, 0)).ToArray();
+        }
+
+        static Match Route(TerminalNode node)
+        {
+            return Regex.Match(node.displayText, @"route to (?<name>\S+) is .*?currently (?<weather>.+?) on this moon", RegexOptions.Singleline);
         }
     }
 
@@ -108,9 +117,25 @@ namespace BaconTerminal
 
     public static class RouteDetails
     {
-        public static string Selling() { return "The Company buy scrap at 100%."; }
-        public static string SellingMoons() { return "The Company and 71-Gordion buy scrap at 100%."; }
-        public static string Loot() { return "LOOT: about $1,200 (24 items)"; }
+        /// <summary>
+        /// The details under the route page: the weather and its bonus, where scrap sells, the loot
+        /// lying about, the day's length and the interiors.
+        /// </summary>
+        internal static string Page(string weather)
+        {
+            string rate = Regex.Match(Plugin.Terminal.terminalNodes.allKeywords.First(keyword => keyword.word == "moons").specialKeywordResult.displayText, @"Buying at ([\d.]+)%").Groups[1].Value;
+            return string.Join("\n", ShipScreen.Colored(weather), WeatherMultiplierDisplay.BonusText(weather), WeatherMultiplierDisplay.DangerLine(weather),
+                WeatherLook.BonusIcons(), Selling(rate), Loot(), DayLength(), LevelLoaderDetails.Interiors()) + "\n\n";
+        }
+
+        public static string Selling(string rate) { return "The Company buy scrap at " + rate + "%."; }
+
+        public static string Loot()
+        {
+            GrabbableObject[] scrap = UnityEngine.Object.FindObjectsOfType<GrabbableObject>(false).Where(item => item.scrapValue > 0).ToArray();
+            return "LOOT: about $" + scrap.Sum(item => item.scrapValue).ToString("N0", CultureInfo.InvariantCulture) + " (" + scrap.Length + " items)";
+        }
+
         public static string DayLength() { return "DAY LENGTH: 12 min"; }
     }
 
@@ -121,8 +146,18 @@ namespace BaconTerminal
 
     public static class WeatherMultiplierDisplay
     {
-        public static string BonusText() { return "Rainy: items worth x1.2"; }
-        public static string DangerLine() { return "Eclipsed: x1.5 more items"; }
+        /// <summary>
+        /// How much more the scrap is worth, and how much more of it lies about, in each weather.
+        /// </summary>
+        static readonly Dictionary<string, (double Value, double Amount)> Bonus = new Dictionary<string, (double, double)>
+        {
+            { "Rainy", (1.2, 1.1) }, { "Foggy", (1.1, 1.2) }, { "Stormy", (1.4, 1.3) }, { "Flooded", (1.3, 1.2) }, { "Eclipsed", (1.5, 1.5) }
+        };
+
+        public static string BonusText(string weather) { return weather + ": items worth x" + Of(weather).Value.ToString(CultureInfo.InvariantCulture); }
+        public static string DangerLine(string weather) { return weather + ": x" + Of(weather).Amount.ToString(CultureInfo.InvariantCulture) + " more items"; }
+
+        static (double Value, double Amount) Of(string weather) { return Bonus.TryGetValue(weather, out var bonus) ? bonus : (1, 1); }
     }
 
     public static class WeatherLook
@@ -132,7 +167,7 @@ namespace BaconTerminal
 
     public static class ShipScreen
     {
-        public static string Colored() { return "<color=#FF0000>Stormy</color>"; }
+        public static string Colored(string weather) { return "<color=" + (weather == "None" ? "#69FF6B" : "#FF0000") + ">" + weather + "</color>"; }
     }
 
     public static class SettingsRows
