@@ -1,7 +1,8 @@
 // Stand-in for the TerminalFormatter mod, with the ConsoleTables and TerminalUtils types it brings:
-// its store, moons, buy, order, route, bestiary, scan and storage pages, built with Header and
-// ConsoleTable from the node and the terminal's content, take the place of the vanilla pages;
-// TerminalUtils reads "sort", "filter" and "preview" commands and finds scroll stops with its pattern.
+// its store, moons, buy, order, cannot-afford, route, routing, locked-route, bestiary, scan and
+// storage pages, built with Header and ConsoleTable from the node and the terminal's content, take
+// the place of the vanilla pages; TerminalUtils reads "sort", "filter" and "preview" commands and
+// finds scroll stops with its pattern.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
