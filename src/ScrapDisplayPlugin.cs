@@ -55,6 +55,10 @@ namespace LCKP
         internal static System.Text.RegularExpressions.Regex hudPattern = new System.Text.RegularExpressions.Regex(
             "(?<![A-Za-z가-힣])(?:Group Credits|Scrap Left|Time of Day|Status|Weight|Sold|Returned|Battery|CRIT\\.|DIAG|USE PRO|PRESS LMB|PRESS RMB|STORE|INTERACTIONS|Change|Select|Throw|Attack|Drop|Pocket|Read|Climb|Vent|Scan|Scroll|Crouch|Inspect|Pet|Stop|Push|NEXT FLOOR|REST|CONTROLS|HOLD|STAY INSTEAD|SPECIAL MOVE|Jump|Tip|Key:|Type:|Unit:|View:|Report:|STORY LOG|LORE|\\(need an enemy\\)|\\(need to be outside\\)|Property of the Company|Sale ends|Rolling Blackout|Alert can be removed remotely|Alert can only be removed on-site|Dangerous for all life |Dangerous for unprotected life |Safe for most life )(?=\\s*[:(]|\\s*$|[^A-Za-z])",
             System.Text.RegularExpressions.RegexOptions.CultureInvariant);
+        /// <summary>
+        /// This table and MoonInfoDescriptions are keyed by the name GetMoonName returns, so
+        /// "20-Adamance" is found under "Adamance".
+        /// </summary>
         internal static readonly Dictionary<string, string> MoonDescriptions = new Dictionary<string, string>(StringComparer.Ordinal)
         {
             {"GordionIndustries-41-Titan", "회사의 수석 잠금 해제 전문가가 중요한 메커니즘 재설계를 완료했습니다. 또한 제품으로서의 도난 방지를 극대화하기 위해 유형 I 능동 제어 시스템이 도난 시도를 더욱 정확하게 분류하고 중화합니다."},
