@@ -132,7 +132,7 @@ namespace LCKP
                     // be in LoreByAsset. If that text starts with the old title, the title is
                     // swapped. For example, title "A" with text "A\nbody" and new title "B" gives
                     // "B\nbody".
-                    var parts = line.Split(new[] { '\t' }, 4); string text = parts[3].Replace("\\n", "\n"); if (parts[3].StartsWith("@", StringComparison.Ordinal)) { var base_ = ScrapDisplayPlugin.LoreByAsset[parts[3].Substring(1)]; text = base_.Text; if (text.StartsWith(base_.Title, StringComparison.Ordinal)) { text = parts[2] + text.Substring(base_.Title.Length); } }
+                    var parts = line.Split(new[] { '\t' }, 4); string text = parts[3].Replace("\\n", "\n"); if (parts[3].StartsWith("@", StringComparison.Ordinal)) { var original = ScrapDisplayPlugin.LoreByAsset[parts[3].Substring(1)]; text = original.Text; if (text.StartsWith(original.Title, StringComparison.Ordinal)) { text = parts[2] + text.Substring(original.Title.Length); } }
                     var entry = new ScrapDisplayPlugin.TerminalLoreEntry(parts[2], text); ScrapDisplayPlugin.LoreByAsset[parts[0]] = entry; foreach (var title in parts[1].Split('/')) { ScrapDisplayPlugin.LoreByEnglishTitle[title] = entry; }
                 }
             }

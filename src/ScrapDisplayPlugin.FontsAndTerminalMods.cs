@@ -65,11 +65,11 @@ namespace LCKP
 
 	private void InitializeFontRendering(Harmony harmony)
 	{
-        	string sizerConfig = Path.Combine(Paths.ConfigPath, "lekakid.lcfontpatcher.cfg");
+        	string fontPatcherConfig = Path.Combine(Paths.ConfigPath, "lekakid.lcfontpatcher.cfg");
         	// Patches are installed only when the font patcher's config names the MaruBuri asset
         	// path (either slash, case-insensitive, whole line). With any other font, or no
         	// config, text keeps its normal size.
-        	if (!File.Exists(sizerConfig) || !Regex.IsMatch(File.ReadAllText(sizerConfig), @"(?im)^FontAssetsPath\s*=\s*FontPatcher[\\/]MaruBuri\s*$")) return;
+        	if (!File.Exists(fontPatcherConfig) || !Regex.IsMatch(File.ReadAllText(fontPatcherConfig), @"(?im)^FontAssetsPath\s*=\s*FontPatcher[\\/]MaruBuri\s*$")) return;
             harmony.Patch(AccessTools.PropertyGetter(typeof(TMP_Settings), "matchMaterialPreset"), postfix: new HarmonyMethod(typeof(ScrapDisplayPlugin), "UseMaruBuriMaterial"));
             foreach (Type type in new[] { typeof(TextMeshProUGUI), typeof(TextMeshPro) }) harmony.Patch(AccessTools.Method(type, "GenerateTextMesh"), new HarmonyMethod(typeof(ScrapDisplayPlugin), "BeginReducedFontRender"), finalizer: new HarmonyMethod(typeof(ScrapDisplayPlugin), "EndReducedFontRender"));
             harmony.Patch(AccessTools.Method(typeof(TMP_Text), "CalculatePreferredValues"), new HarmonyMethod(typeof(ScrapDisplayPlugin), "BeginReducedPreferredFont"), finalizer: new HarmonyMethod(typeof(ScrapDisplayPlugin), "EndReducedPreferredFont"));
@@ -267,7 +267,7 @@ namespace LCKP
             // Header words are translated in any column. Item names are translated only in column
             // 0.
             if (column != 0) return cell;
-            if (StoreHeadings.TryGetValue(cell, out string round)) return round;
+            if (StoreHeadings.TryGetValue(cell, out string heading)) return heading;
             Match match = FormatterStoreCell.Match(cell);
             if (!match.Success) return cell;
             string name = match.Groups["name"].Value.TrimEnd();
@@ -292,23 +292,23 @@ namespace LCKP
 
         private void PatchTerminalFormatter(Harmony harmony)
         {
-            Type utils;
-            MethodInfo input;
             Type inputPatch;
+            MethodInfo input;
+            Type scrollPatch;
             MethodInfo scroll;
             // TerminalUtils input and scroll are patched only alongside TerminalFormatter. The
             // flags record which patches were applied.
             if (AccessTools.TypeByName("TerminalFormatter.Nodes.Store") != null)
             {
-                utils = AccessTools.TypeByName("TerminalUtils.Patches.TerminalParsePlayerSentencePatch");
-                input = utils == null ? null : AccessTools.Method(utils, "GameMethodPatch");
+                inputPatch = AccessTools.TypeByName("TerminalUtils.Patches.TerminalParsePlayerSentencePatch");
+                input = inputPatch == null ? null : AccessTools.Method(inputPatch, "GameMethodPatch");
                 if (input != null)
                 {
                     Patch(harmony, input, "TerminalUtilsInputTranspiler");
 		    LocalizationApi.FormatterInputPatched = true;
                 }
-                inputPatch = AccessTools.TypeByName("TerminalUtils.Patches.TerminalScrollMousePatch");
-                scroll = inputPatch == null ? null : AccessTools.Method(inputPatch, "ScrollMouse_performed");
+                scrollPatch = AccessTools.TypeByName("TerminalUtils.Patches.TerminalScrollMousePatch");
+                scroll = scrollPatch == null ? null : AccessTools.Method(scrollPatch, "ScrollMouse_performed");
                 if (scroll != null)
                 {
                     Patch(harmony, scroll, "TerminalUtilsScrollTranspiler");

@@ -6,14 +6,13 @@ using System.Reflection;
 using System.Reflection.Emit;
 using BepInEx;
 using HarmonyLib;
-using LCKP;
 using UnityEngine;
 
 namespace LCKP
 {
     public sealed partial class ScrapDisplayPlugin : BaseUnityPlugin
     {
-        private System.Collections.IEnumerator ReportRegisteredScrap(StartOfRound round)
+        private IEnumerator ReportRegisteredScrap(StartOfRound round)
         {
             // A realtime wait is not affected by Time.timeScale.
             yield return new WaitForSecondsRealtime(10);
@@ -37,9 +36,9 @@ namespace LCKP
         
         internal static IEnumerable<CodeInstruction> TerminalTextTranspiler(IEnumerable<CodeInstruction> instructions)
         {
-            MethodInfo TextPostProcess = AccessTools.Method(typeof(Terminal), "TextPostProcess", new[] { typeof(string), typeof(TerminalNode) });
+            MethodInfo textPostProcess = AccessTools.Method(typeof(Terminal), "TextPostProcess", new[] { typeof(string), typeof(TerminalNode) });
             FieldInfo displayText = AccessTools.Field(typeof(TerminalNode), nameof(TerminalNode.displayText));
-            MethodInfo GetTerminalLoreText = AccessTools.Method(typeof(ScrapDisplayPlugin), "GetTerminalLoreText");
+            MethodInfo getTerminalLoreText = AccessTools.Method(typeof(ScrapDisplayPlugin), "GetTerminalLoreText");
 
             foreach (CodeInstruction instruction in instructions)
             {
@@ -49,12 +48,12 @@ namespace LCKP
                     // already pushed becomes the argument, and the returned string takes the
                     // field's place.
                     instruction.opcode = OpCodes.Call;
-                    instruction.operand = GetTerminalLoreText;
+                    instruction.operand = getTerminalLoreText;
                 }
 
                 yield return instruction;
 
-                if ((instruction.opcode == OpCodes.Call || instruction.opcode == OpCodes.Callvirt) && Equals(instruction.operand, TextPostProcess))
+                if ((instruction.opcode == OpCodes.Call || instruction.opcode == OpCodes.Callvirt) && Equals(instruction.operand, textPostProcess))
                 {
                     // The result of TextPostProcess stays on the stack. Argument 1 is pushed, and
                     // TranslateTerminalText returns the string the original code goes on using.
@@ -66,11 +65,11 @@ namespace LCKP
         
         internal static IEnumerable<CodeInstruction> TerminalInputTranspiler(IEnumerable<CodeInstruction> instructions)
         {
-            MethodInfo RemovePunctuation = AccessTools.Method(typeof(Terminal), "RemovePunctuation", new[] { typeof(string) });
+            MethodInfo removePunctuation = AccessTools.Method(typeof(Terminal), "RemovePunctuation", new[] { typeof(string) });
 
             foreach (CodeInstruction instruction in instructions)
             {
-                if ((instruction.opcode == OpCodes.Call || instruction.opcode == OpCodes.Callvirt) && Equals(instruction.operand, RemovePunctuation))
+                if ((instruction.opcode == OpCodes.Call || instruction.opcode == OpCodes.Callvirt) && Equals(instruction.operand, removePunctuation))
                 {
                     var call = new CodeInstruction(OpCodes.Call, AccessTools.Method(typeof(ScrapDisplayPlugin), "TranslateTerminalInput"));
                     // The string for RemovePunctuation is already on the stack. Pushing this and
@@ -98,7 +97,7 @@ namespace LCKP
                     // before lookup.
                     string input = operand.Replace("\\n", "\n");
                     string trimmed = input.TrimEnd('\n');
-                    if ((StatusText.TryGetValue(input, out string output) || trimmed != input && StatusText.TryGetValue(trimmed, out output)))
+                    if (StatusText.TryGetValue(input, out string output) || trimmed != input && StatusText.TryGetValue(trimmed, out output))
                     {
                         if (!StatusText.ContainsKey(input))
                         {
@@ -147,16 +146,16 @@ namespace LCKP
         
         internal static IEnumerable<CodeInstruction> TerminalUtilsInputTranspiler(IEnumerable<CodeInstruction> instructions)
         {
-            MethodInfo RemovePunctuation = AccessTools.Method(typeof(Terminal), "RemovePunctuation", new[] { typeof(string) });
-            MethodInfo TranslateTerminalUtilsInput = AccessTools.Method(typeof(ScrapDisplayPlugin), "TranslateTerminalUtilsInput");
+            MethodInfo removePunctuation = AccessTools.Method(typeof(Terminal), "RemovePunctuation", new[] { typeof(string) });
+            MethodInfo translateTerminalUtilsInput = AccessTools.Method(typeof(ScrapDisplayPlugin), "TranslateTerminalUtilsInput");
 
             foreach (CodeInstruction instruction in instructions)
             {
                 // Any opcode matches here. The inserted call takes the string already on the stack
                 // and returns one, so no extra argument is loaded.
-                if (Equals(instruction.operand, RemovePunctuation))
+                if (Equals(instruction.operand, removePunctuation))
                 {
-                    var call = new CodeInstruction(OpCodes.Call, TranslateTerminalUtilsInput);
+                    var call = new CodeInstruction(OpCodes.Call, translateTerminalUtilsInput);
                     call.labels.AddRange(instruction.labels);
                     instruction.labels.Clear();
                     yield return call;
