@@ -187,7 +187,7 @@ namespace LCKP
                 // Credits are translated line by line. (?m)^ anchors at each line start and
                 // [^\r\n]+ stops before the break, so blank lines and line breaks are kept.
                 string translated = text.gameObject.name == "CreditsText" && original != null
-                    ? System.Text.RegularExpressions.Regex.Replace(
+                    ? Regex.Replace(
                         original, "(?m)^[^\\r\\n]+", match => TranslateVanillaMenuText(match.Value))
                     : TranslateVanillaMenuText(original);
                 // Assigns only on change, so labels without a translation are not rewritten.
@@ -302,7 +302,7 @@ namespace LCKP
             // or "*" are rewritten. The Korean header lets an already translated report pass
             // through again.
             if (string.IsNullOrEmpty(text) ||
-                !System.Text.RegularExpressions.Regex.IsMatch(text, "\\A\\s*(?:Notes:|특이 사항:|\\*)"))
+                !Regex.IsMatch(text, "\\A\\s*(?:Notes:|특이 사항:|\\*)"))
                 return text;
             return GameplayReportLine.Replace(text, match =>
                 match.Groups["lead"].Value + TranslateVanillaGameplayText(match.Groups["body"].Value));

@@ -248,10 +248,9 @@ namespace LCKP
 
         internal static string TranslateScanEntityName(string name) {
             if (LocalizationApi.ScanEntity != null) return LocalizationApi.ScanEntity(name);
-            // 8 is the length of "Body of ", so "Body of X" becomes "시신: X". A match is
-            // case-insensitive.
+            // "Body of X" becomes "시신: X". A match is case-insensitive.
             if (!string.IsNullOrWhiteSpace(name) && name.StartsWith("Body of ",
-                StringComparison.OrdinalIgnoreCase)) return "시신: " + name.Substring(8);
+                StringComparison.OrdinalIgnoreCase)) return "시신: " + name.Substring("Body of ".Length);
             TerminalLoreEntry lore = FindLoreEntry(null, name);
             // Names with no lore entry are returned unchanged.
             return lore == null ? name : lore.Title;

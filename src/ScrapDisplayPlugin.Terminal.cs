@@ -147,7 +147,7 @@ public sealed partial class ScrapDisplayPlugin : BaseUnityPlugin
     {
         if (string.IsNullOrEmpty(text)) return text;
         string storyPage;
-        if (node != null && !string.IsNullOrEmpty(node.displayText) && terminalPages.TryGetValue(((TerminalNode)node).name, out storyPage))
+        if (node != null && !string.IsNullOrEmpty(node.displayText) && terminalPages.TryGetValue(node.name, out storyPage))
         {
             return TranslateCommandLabels(text.Replace(node.displayText, storyPage + "\n\n"));
         }
@@ -181,9 +181,9 @@ public sealed partial class ScrapDisplayPlugin : BaseUnityPlugin
             if (moonPage) text = TranslateMoonLabel(text);
             else if (translatedMoonInfo) text = TranslateMoonLabel(text);
         }
-        if (formatter == "Bestiary" || (node != null && (((TerminalNode)node).name == "0_Bestiary" || ((TerminalNode)node).name == "0_LogsHub"))) text = TranslateLoreList(text);
+        if (formatter == "Bestiary" || (node != null && (node.name == "0_Bestiary" || node.name == "0_LogsHub"))) text = TranslateLoreList(text);
         text = TranslateVanillaStore(text);
-        if (formatter == "Buy" || formatter == "BuyAfter" || formatter == "Storage" || (node != null && ((TerminalNode)node).name == "ItemsInStorage"))
+        if (formatter == "Buy" || formatter == "BuyAfter" || formatter == "Storage" || (node != null && node.name == "ItemsInStorage"))
             text = TranslateFormatterProducts(text);
         if (LocalizationApi.TerminalPost != null) text = LocalizationApi.TerminalPost(text);
         text = TranslateTerminalResponses(text);
@@ -316,7 +316,7 @@ public sealed partial class ScrapDisplayPlugin : BaseUnityPlugin
         // asset and title lookups.
         if (node == null || (node.creatureFileID < 0 && node.storyLogFileID < 0)) return null;
         if (RegisteredLore.TryGetValue(node, out var entry)) return entry;
-        return FindLoreEntry(((UnityEngine.Object)node).name, node.creatureName);
+        return FindLoreEntry(node.name, node.creatureName);
     }
 
     internal static string GetTerminalLoreText(TerminalNode node)

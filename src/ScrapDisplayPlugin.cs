@@ -52,9 +52,9 @@ namespace LCKP
         /// in "Stopped" is left alone. Entries with a trailing space must keep it, because the same
         /// string is the HudNames key.
         /// </summary>
-        internal static System.Text.RegularExpressions.Regex hudPattern = new System.Text.RegularExpressions.Regex(
+        internal static Regex hudPattern = new Regex(
             "(?<![A-Za-z가-힣])(?:Group Credits|Scrap Left|Time of Day|Status|Weight|Sold|Returned|Battery|CRIT\\.|DIAG|USE PRO|PRESS LMB|PRESS RMB|STORE|INTERACTIONS|Change|Select|Throw|Attack|Drop|Pocket|Read|Climb|Vent|Scan|Scroll|Crouch|Inspect|Pet|Stop|Push|NEXT FLOOR|REST|CONTROLS|HOLD|STAY INSTEAD|SPECIAL MOVE|Jump|Tip|Key:|Type:|Unit:|View:|Report:|STORY LOG|LORE|\\(need an enemy\\)|\\(need to be outside\\)|Property of the Company|Sale ends|Rolling Blackout|Alert can be removed remotely|Alert can only be removed on-site|Dangerous for all life |Dangerous for unprotected life |Safe for most life )(?=\\s*[:(]|\\s*$|[^A-Za-z])",
-            System.Text.RegularExpressions.RegexOptions.CultureInvariant);
+            RegexOptions.CultureInvariant);
         /// <summary>
         /// This table and MoonInfoDescriptions are keyed by the name GetMoonName returns, so
         /// "20-Adamance" is found under "Adamance".
